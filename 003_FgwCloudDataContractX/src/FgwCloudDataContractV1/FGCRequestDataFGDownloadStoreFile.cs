@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace FgwCloudDataContractV1
+{
+    /// <summary>
+    /// DataContractV1電文の FGC_REQ_DATA_FG_DOWNLOAD_STORE_FILE 構造体と同等のクラス
+    /// </summary>
+    [DataContract()]
+    public class FGCRequestDataFGDownloadStoreFile
+    {
+        /// <summary>
+        /// FileTypeメンバに対応するプロパティ
+        /// </summary>
+        [DataMember()]
+        public string FileType { get; set; }
+
+        /// <summary>
+        /// FileNameメンバに対応するプロパティ
+        /// </summary>
+        [DataMember()]
+        public string FileName { get; set; }
+    }
+}

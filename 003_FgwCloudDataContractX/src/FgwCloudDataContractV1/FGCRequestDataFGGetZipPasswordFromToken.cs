@@ -1,0 +1,23 @@
+using System.Runtime.Serialization;
+
+namespace FgwCloudDataContractV1
+{
+    /// <summary>
+    /// DataContractV1電文の FGC_REQ_DATA_FG_GET_ZIP_PASSWORD_FROM_TOKEN 構造体と同等のクラス
+    /// </summary>
+    [DataContract()]
+    public class FGCRequestDataFGGetZipPasswordFromToken
+    {
+        /// <summary>
+        /// Tokenメンバに対応するプロパティ
+        /// </summary>
+        [DataMember()]
+        public string Token { get; set; }
+
+        /// <summary>
+        /// FileTypeメンバに対応するプロパティ
+        /// </summary>
+        [DataMember()]
+        public string FileType { get; set; }
+    }
+}

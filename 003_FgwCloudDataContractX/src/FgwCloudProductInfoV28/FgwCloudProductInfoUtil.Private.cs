@@ -1,0 +1,150 @@
+using System;
+using System.Windows.Forms;
+using FgwCloud;
+
+namespace FgwCloudProductInfoV28
+{
+    /// <summary>
+    /// プロダクトユーティリティ
+    /// </summary>
+    public static class FGCProductInfoUtil
+    {
+        /// <summary>
+        /// 製品バージョン
+        /// </summary>
+        public const int PRODUCT_VERSION_FGW = 28;
+
+        #region コンパイルオプション
+
+        /// <summary>
+        /// 暗号化オプション
+        /// </summary>
+        public static readonly int ISENCRYPTION =
+#if DEBUG
+            1;
+#else   // RELEASE
+            1;
+#endif  // DEBUG
+
+        /// <summary>
+        /// デバッグオプション
+        /// </summary>
+        public static readonly int ISDEBUG =
+#if DEBUG
+            0;
+#else   // RELEASE
+            0;
+#endif  // DEBUG
+
+        #endregion // コンパイルオプション
+
+        /// <summary>
+        /// サーバーアドレス
+        /// </summary>
+        public static readonly string SERVERADDRESS =
+            FGCStringUtil.Decode(
+                FGCRegistryUtil.GetRegValueString("Environment", "FgcServerURL", PRODUCT_VERSION_FGW, true, "sMWRQdSUicbYWJ/5A1QpbO3ntglCaTvMnSFg2br5IT7mCSQDaUlxe761m/6c+Mnw")
+                , "X9JVfhLdlyVnL76X");
+
+        public static readonly string SERVERADDRESS_NETPRINT =
+            FGCStringUtil.Decode(
+                FGCRegistryUtil.GetRegValueString("Environment", "FgcServerURL_NetPrint", PRODUCT_VERSION_FGW, true, "+Ph1jM0bebtbKduTACBgZQauGEuBhUJ7LgLN9GWqO40uiNHpIVsH+a7IJnam31MV")
+                , "X9JVfhLdlyVnL76X");
+
+        /// <summary>
+        /// NOTE: クラウドに送るデータを暗号化する共通鍵
+        /// </summary>
+        public static readonly string KEY = FGCPInfo2Util.CreatePInfo2();
+
+        /// <summary>
+        /// NOTE: クラウド暗号化チェック用共通暗号化初期化ベクター
+        /// </summary>
+        public static readonly string IV = FGCStringUtil.Decode(FGCRegistryUtil.GetRegValueString("Environment", "FgcSubScriptionCheckCryptIv", PRODUCT_VERSION_FGW, true, "lRLM7E9MCRsNoEQfwiqlYagO4Z8XTV5tfLOpLTmDtjE="),
+            "X9JVfhLdlyVnL76X");
+
+        /// <summary>
+        /// APIのバージョン
+        /// </summary>
+        public static readonly string APIVERSION = FGCRegistryUtil.GetRegValueString("Environment", "FgcApiVersion", PRODUCT_VERSION_FGW, true, "v3.0");
+
+        /// <summary>
+        /// 時間誤差にて許容する時間(単位：秒)
+        /// </summary>
+        public static readonly int TIMESPAN = FGCRegistryUtil.GetRegValueInt("Environment", "FgcTimeSpanPermissible", PRODUCT_VERSION_FGW, true, 300);
+
+        /// <summary>
+        /// HTTP通信におけるタイムアウトタイム(秒単位)
+        /// </summary>
+        public static readonly int TIMEOUT = FGCRegistryUtil.GetRegValueInt("Environment", "FgcTimeOut", PRODUCT_VERSION_FGW, true, 300);
+
+        /// <summary>
+        /// （ローカル→サーバ方向）1回に送信できるレコードの最大数
+        /// </summary>
+        public const int FGCLOUD_UPLOADLIMIT_ADDRESS = 10;
+
+        /// <summary>
+        /// （ローカル→サーバ方向）1回に送信できるLayoutファイルの最大数
+        /// </summary>
+        public const int FGCLOUD_UPLOADLIMIT_LAYOUT = 20;
+
+        /// <summary>
+        /// レコードファイルの拡張子(サーバ)
+        /// </summary>
+        public static readonly string FGCLOUD_RECORDFILE_EXT_SERVER = ISENCRYPTION == 1 ? ".zip" : ".json";
+
+        /// <summary>
+        /// レコードファイルの拡張子(クライアント)
+        /// </summary>
+        public static readonly string FGCLOUD_RECORDFILE_EXT_LOCAL = ".json";
+
+        /// <summary>
+        /// Layoutファイルの拡張子(サーバ)
+        /// </summary>
+        public static readonly string FGCLOUD_LAYOUTFILE_EXT_SERVER = ISENCRYPTION == 1 ? ".zip" : ".fgl";
+
+        /// <summary>
+        /// Layoutファイルの拡張子(クライアント)
+        /// </summary>
+        public static readonly string FGCLOUD_LAYOUTFILE_EXT_LOCAL = ".fgl";
+
+        /// <summary>
+        /// コンテンツ自動同期の情報を保持するレジストリ値名
+        /// </summary>
+        public static readonly string FGW_AUTOCONTENTSUPDATE_REGVALUENAME = "EnableContentsAutoUpdate";
+
+        /// <summary>
+        /// 送受信するデータ（差分アドレスファイル）のディレクトリ名称
+        /// </summary>
+        public static readonly string FGWUSER_ADDRESSFILE_DIRECTORYNAME = "FgcGroup04";
+
+        /// <summary>
+        /// 送受信するデータ（共有Layoutファイル）のディレクトリ名称
+        /// </summary>
+        public static readonly string FGWUSER_LAYOUTFILE_DIRECTORYNAME = "FgcGroup004";
+
+        /// <summary>
+        /// クラウドコマンド-通常変換でのパラメータ
+        /// </summary>
+        public static readonly string FGWCLOUDCONVERTER_COMMAND_CMD = "/CMDV3";
+
+        /// <summary>
+        /// クラウドコマンド-例外変換でのパラメータ
+        /// </summary>
+        public static readonly string FGWCLOUDCONVERTER_COMMAND_CMDEXPT = "/CMDEXPTV3";
+
+        /// <summary>
+        /// クラウドコマンド-サンプルデータ保持フォルダ作成でのパラメータ
+        /// </summary>
+        public static readonly string FGWCLOUDCONVERTER_COMMAND_SYNC = "/SYNCV3";
+
+        /// <summary>
+        /// クラウドコマンド-変換でのパラメータ
+        /// </summary>
+        public static readonly string FGWCLOUDCONVERTER_COMMAND_J2F = "/JR2FV3";
+
+        /// <summary>
+        /// 非同期取得実行数上限
+        /// </summary>
+        public const int ASYNC_LIMIT = 10;
+    }
+}
