@@ -29,6 +29,12 @@ namespace FgQrEncode {
 				}
 			}
 			Image img = QrEncoder.Encode(args[1], System.Text.Encoding.UTF8);
+			if(Environment.OSVersion.Platform != PlatformID.Win32NT) {
+				// No GDI metafile recording off Windows: the same picture goes in as one bitmap record.
+				EmfWriter.EmfFile.Write(args[0], (Bitmap)img, 4 * scale, 96f);
+				img.Dispose();
+				return 0;
+			}
 			Graphics imgGraphics = Graphics.FromImage(img);
 			IntPtr imgDc = imgGraphics.GetHdc();
 			// The reference DC comes from the bitmap's Graphics, so the metafile takes its
