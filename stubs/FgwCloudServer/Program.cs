@@ -1,0 +1,49 @@
+// Stand-in of the suite's cloud server: console entry for manual runs.
+//   mono FgwCloudServer.exe <port> [<accounts file>]        (port 0 = pick a free one; the base URL is printed)
+// Accounts file: plain UTF-8 text, one entry a line; blank lines and lines starting with '#' are skipped.
+//   <mail> <password> [paid]          an account; "paid" turns on registration, cloud and contents for a year
+//   serial <serial> <yyyyMMdd>        a valid subscription serial with its limit date (99999999 = perpetual)
+//   iv <16 characters>                the subscription IV (the same text the client's FgcSubScriptionCheckCryptIv holds)
+// Without the file there is no account and no valid serial. Runs until the process is stopped.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace FgwCloudServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port;
+            if (args.Length < 1 || !int.TryParse(args[0], out port))
+            {
+                Console.Error.WriteLine("usage: FgwCloudServer.exe <port> [<accounts file>]");
+                return 2;
+            }
+            var server = new CloudServer(port);
+            if (args.Length > 1) Load(server, args[1]);
+            server.Start();
+            Console.WriteLine("FgwCloudServer listening on " + server.BaseUrl);
+            Console.Out.Flush();
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+
+        static void Load(CloudServer server, string path)
+        {
+            foreach (string raw in File.ReadAllLines(path))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                string[] f = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (f[0] == "iv" && f.Length == 2) server.SubscriptionIv = f[1];
+                else if (f[0] == "serial" && f.Length == 3)
+                    server.AddSubscription(f[1], f[2] == "99999999" ? DateTime.MaxValue : DateTime.ParseExact(f[2], "yyyyMMdd", CultureInfo.InvariantCulture));
+                else if (f.Length >= 2)
+                    server.AddAccount(f[0], f[1], f.Length > 2 && f[2] == "paid");
+            }
+        }
+    }
+}
