@@ -32,7 +32,7 @@ namespace PelviTo
         private string _directory = "";
         private System.ComponentModel.IContainer components = null;
 
-        private static string requestUrl = "https://graph.microsoft.com/v1.0/";
+        private static string requestUrl => SDSettings.RequestUrl;
 
         /// <summary>
         /// Stays CANCEL_FORM unless a path below changes it, so closing the dialog early reports a

@@ -692,7 +692,7 @@ namespace PelviTo {
                 sdrURL = ResponseUploadUrl( sender, sdFolder.id, strUploadFile, Path.GetFileName( strUploadFile ) );
                 if( sdrURL == null )
                     return;
-                sdUpload = UploadFgwFile( sender, sdrURL.uploadUrl, strUploadFile, bfile );
+                sdUpload = UploadFgwFile( sender, sdrURL.uploadUrl, strUploadFile, Encoding.UTF8.GetBytes( strB64 ) );
                 // The session URL is deleted before sdUpload is checked, so it is removed on
                 // failure as well.
                 deleteUploadUrl(sdrURL.uploadUrl);
@@ -824,7 +824,7 @@ namespace PelviTo {
         /// Ends with "/", so relative paths such as "me/drive/root/children" are appended with no
         /// separator.
         /// </summary>
-        private static string requestUrl = "https://graph.microsoft.com/v1.0/";
+        private static string requestUrl => SDSettings.RequestUrl;
         #endregion
 
         private System.Windows.Forms.Button BtnCancel;
