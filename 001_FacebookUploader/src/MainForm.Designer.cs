@@ -42,6 +42,7 @@ namespace FacebookUploader
             this.layoutLabel = new System.Windows.Forms.Label();
             this.layoutTextBox = new System.Windows.Forms.TextBox();
             this.browserDisplayCheckBox = new System.Windows.Forms.CheckBox();
+            this.cancelButton = new System.Windows.Forms.Button();
             ((System.ComponentModel.ISupportInitialize)(this.photoPreviewPixtureBox)).BeginInit();
             this.SuspendLayout();
             // 
@@ -75,6 +76,16 @@ namespace FacebookUploader
             this.uploadButton.Text = "アップロード";
             this.uploadButton.UseVisualStyleBackColor = true;
             this.uploadButton.Click += new System.EventHandler(this.uploadButton_Click);
+            // 
+            // cancelButton
+            // 
+            this.cancelButton.Location = new System.Drawing.Point(367, 306);
+            this.cancelButton.Name = "cancelButton";
+            this.cancelButton.Size = new System.Drawing.Size(75, 23);
+            this.cancelButton.TabIndex = 6;
+            this.cancelButton.Text = "キャンセル";
+            this.cancelButton.UseVisualStyleBackColor = true;
+            this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
             // photoPreviewPixtureBox
             // 
@@ -169,6 +180,7 @@ namespace FacebookUploader
             this.Controls.Add(this.logTextBox);
             this.Controls.Add(this.progressBar);
             this.Controls.Add(this.uploadButton);
+            this.Controls.Add(this.cancelButton);
             this.Controls.Add(this.photoPreviewPixtureBox);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -197,5 +209,6 @@ namespace FacebookUploader
         private System.Windows.Forms.Label layoutLabel;
         private System.Windows.Forms.TextBox layoutTextBox;
         private System.Windows.Forms.CheckBox browserDisplayCheckBox;
+        private System.Windows.Forms.Button cancelButton;
     }
 }
