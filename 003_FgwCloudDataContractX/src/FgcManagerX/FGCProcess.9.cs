@@ -92,7 +92,7 @@ namespace FgcManagerX
 						var sRet = new ArrayList();
 						var obsAddress = new OutputFileCollect.Model.Address();
 
-						sRet = FGCIniFileUtil.GetCsvValue(FGCIniFileUtil.GetProfileString("FgcAddressFileList", sKey, paramUpload.strFilePath, ""));
+						sRet = new ArrayList(FGCIniFileUtil.GetCsvValue(FGCIniFileUtil.GetProfileString("FgcAddressFileList", sKey, paramUpload.strFilePath, "")).Split(FGCIniFileUtil.CSV_SEPARATOR));
 						obsAddress.name = sRet[0].ToString();
 						obsAddress.fileName = sRet[1].ToString();
 						obsAddress.icon = Int32.Parse(sRet[3].ToString());
@@ -194,7 +194,7 @@ namespace FgcManagerX
 					}
 
 					FgcUserDataInstruction fgcPropAddress = new FgcUserDataInstruction();
-					var cLocalFileName = this.GetAddressRecordListName(xmlAddressListCloudReader, fileName);
+					var cLocalFileName = this.GetAddressRecordListName(xmlAddressListCloudReader, fileName, false);
 					// Both the chosen name and the record-list name it maps to end up in local
 					// paths, so an entry is skipped, and the index still advanced, when either is
 					// not a bare file name.

@@ -331,7 +331,7 @@ namespace FgcManagerX
 				{
 					fgcInfo.nApi = FGCManagerApi.FGCMAPI_LOAD_V1API;
 					//v1.0対応
-					fgcInfo.strBaseCmdLine.CopyTo(strCmds, 0);
+					fgcInfo.strBaseCmdLine = (string[])strCmds.Clone();
 				}
 			}
 			else if (strCmdLine.IndexOf("/DECODE") != -1)

@@ -13,7 +13,7 @@ namespace FgwCloud
     /// <summary>
     /// FGC共通製品情報
     /// </summary>
-    public static class FGCCommonProductInfo
+    public static partial class FGCCommonProductInfo
 	{
         // 製品バージョン
         public const int FGC_COMMON_PRODUCT_VERSION_FGW = 30;

@@ -6,7 +6,7 @@ namespace FgwCloud
     /// <summary>
     /// みんなの筆ぐるめのディレクトリに関するユーティリティ関数の集合
     /// </summary>
-    public static class FGCFgwDirectoryUtil
+    public static partial class FGCFgwDirectoryUtil
     {
         /// <summary>
         /// みんなの筆ぐるめのディレクトリ情報を含んだパスからフォルダの絶対パスを取得する
