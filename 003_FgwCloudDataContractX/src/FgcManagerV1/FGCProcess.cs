@@ -215,7 +215,7 @@ namespace FgcManagerV1
                     MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return reqData.Status;
                 }
-                DateTime dtServerTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(reqData.day + " " + reqData.Time), TimeZoneInfo.FindSystemTimeZoneById("Tokyo Standard Time"));
+                DateTime dtServerTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(reqData.day + " " + reqData.Time), FGCTimeZoneUtil.GetJapanTimeZone());
                 DateTime dtClientTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Now);
                 TimeSpan diff1 = dtClientTime - dtServerTime;
                 TimeSpan diff2 = dtServerTime - dtClientTime;

@@ -518,7 +518,7 @@ namespace FgcManagerX
 				}
 
 				// 時刻合わせ
-				DateTime srvDate = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(resInfo.day + " " + resInfo.time), TimeZoneInfo.FindSystemTimeZoneById("Tokyo Standard Time"));
+				DateTime srvDate = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(resInfo.day + " " + resInfo.time), FGCTimeZoneUtil.GetJapanTimeZone());
 				DateTime cliDate = TimeZoneInfo.ConvertTimeToUtc(DateTime.Now);
 
 				// Both differences are computed so that a clock that is fast or slow is caught.
