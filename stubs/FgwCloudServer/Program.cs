@@ -2,8 +2,11 @@
 //   mono FgwCloudServer.exe <port> [<accounts file>]        (port 0 = pick a free one; the base URL is printed)
 // Accounts file: plain UTF-8 text, one entry a line; blank lines and lines starting with '#' are skipped.
 //   <mail> <password> [paid]          an account; "paid" turns on registration, cloud and contents for a year
+//   <mail> <password> <flag> ...      an account with only the named registration flags on (userregist productregist cloudenable)
 //   serial <serial> <yyyyMMdd>        a valid subscription serial with its limit date (99999999 = perpetual)
-//   iv <16 characters>                the subscription IV (the same text the client's FgcSubScriptionCheckCryptIv holds)
+//   iv <16 characters>                the subscription IV (the same text the client's FgcSubScriptionCheckCryptIv holds);
+//                                     default: FGW_IV from the environment, else the main-program stand-in's default
+//   apiversion <n.n>                  what fgcheckversion answers (default 3.0)
 // Without the file there is no account and no valid serial. Runs until the process is stopped.
 using System;
 using System.Globalization;
@@ -22,7 +25,7 @@ namespace FgwCloudServer
                 Console.Error.WriteLine("usage: FgwCloudServer.exe <port> [<accounts file>]");
                 return 2;
             }
-            var server = new CloudServer(port);
+            var server = new CloudServer(port, Environment.GetEnvironmentVariable("FGW_IV") ?? "0123456789abcdef");
             if (args.Length > 1) Load(server, args[1]);
             server.Start();
             Console.WriteLine("FgwCloudServer listening on " + server.BaseUrl);
@@ -41,8 +44,17 @@ namespace FgwCloudServer
                 if (f[0] == "iv" && f.Length == 2) server.SubscriptionIv = f[1];
                 else if (f[0] == "serial" && f.Length == 3)
                     server.AddSubscription(f[1], f[2] == "99999999" ? DateTime.MaxValue : DateTime.ParseExact(f[2], "yyyyMMdd", CultureInfo.InvariantCulture));
+                else if (f[0] == "apiversion" && f.Length == 2) server.ApiVersion = f[1];
                 else if (f.Length >= 2)
-                    server.AddAccount(f[0], f[1], f.Length > 2 && f[2] == "paid");
+                {
+                    CloudAccount a = server.AddAccount(f[0], f[1], f.Length > 2 && f[2] == "paid");
+                    for (int i = 2; i < f.Length; i++)
+                    {
+                        if (f[i] == "userregist") a.UserRegist = true;
+                        else if (f[i] == "productregist") a.ProductRegist = true;
+                        else if (f[i] == "cloudenable") a.CloudEnable = true;
+                    }
+                }
             }
         }
     }

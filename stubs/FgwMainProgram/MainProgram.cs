@@ -49,7 +49,8 @@ namespace FgwMainProgram
 
         /// <summary>
         /// Creates the memory and holds the mutex named in args while run(args) goes, and gives
-        /// back run's result and the text FgwCloud left in the memory (up to the first NUL).
+        /// back run's result and the text FgwCloud left in the memory (up to the first NUL): UTF-8,
+        /// or Shift_JIS for /SUBSCRIPTIONINFO, whose answer FgwCloud writes in Shift_JIS.
         /// </summary>
         public static int Run(string[] args, Func<string[], int> run, out string memoryText)
         {
@@ -87,7 +88,8 @@ namespace FgwMainProgram
                     {
                         var bytes = new byte[MemorySize];
                         stream.Read(bytes, 0, bytes.Length);
-                        memoryText = Encoding.UTF8.GetString(bytes).Split('\0')[0];
+                        Encoding encoding = Array.Exists(args, a => a.StartsWith("/SUBSCRIPTIONINFO")) ? Encoding.GetEncoding("shift_jis") : Encoding.UTF8;
+                        memoryText = encoding.GetString(bytes).Split('\0')[0];
                     }
                     memory.Dispose();
                 }

@@ -121,5 +121,19 @@ namespace FgwCloud.Tests
             if (error != null) throw error;
             return result;
         }
+
+        /// <summary>
+        /// Runs FgwCloud as a caller that made the memory but holds no mutex: the memory named by
+        /// /MEM: is made, /MUTEX: is left to nobody. Boxes are recorded and answered with Yes.
+        /// </summary>
+        public static int RunWithoutMutexHolder(out string memory, params string[] args)
+        {
+            Boxes.Clear();
+            string text = null;
+            string[] memoryOnly = args.Where(a => !a.StartsWith("/MUTEX:")).ToArray();
+            int code = OnUi(() => MainProgram.Run(memoryOnly, a => new FGCMain().Run(new FGCManager(args)), out text), null, DialogResult.Yes);
+            memory = text;
+            return code;
+        }
     }
 }

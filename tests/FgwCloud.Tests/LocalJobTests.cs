@@ -14,5 +14,13 @@ namespace FgwCloud.Tests
             Assert.Equal(0, Fgw.Run(out decoded, null, DialogResult.Yes, "/DECODE", "/VALUE:" + encoded, "/MEM:dec", "/MUTEX:decmtx"));
             Assert.Equal("user@example.jp", decoded);
         }
+
+        [Fact]
+        public void EncodeOfAnEmptyValueIsRefusedWith102()
+        {
+            string memory;
+            Assert.Equal(102, Fgw.Run(out memory, null, DialogResult.Yes, "/ENCODE", "/VALUE:", "/MEM:encempty", "/MUTEX:encemptymtx"));
+            Assert.Equal("", memory);
+        }
     }
 }
