@@ -2,7 +2,8 @@
 // installer's registry values, creates the named shared memory (/MEM:) and holds the mutex
 // (/MUTEX:) while FgwCloud runs, then reads the answer from the memory. Mono sees named memory
 // and mutexes only inside one process, so FgwCloud's entry point runs in this process, with the
-// mutex held on another thread.
+// mutex held on another thread. In resident mode (/RESIDENT:START) it is also the caller that hands FgwCloud its
+// commands through the command memory under the command mutex.
 using System;
 using System.IO;
 using System.IO.MemoryMappedFiles;
@@ -20,7 +21,7 @@ namespace FgwMainProgram
 
         /// <summary>
         /// The values every start of FgwCloud reads: the installed program (Path + ExeFileName),
-        /// the edition, and the server addresses under each version the start reads, encoded
+        /// the edition, and the server addresses under each version the start reads (23.0 for the V1 commands), encoded
         /// with the code's own FGCStringUtil.Encode and the key its reading code uses.
         /// </summary>
         public static void WriteInstallerValues(string installedFile, string serverUrl, string netPrintUrl, string iv)
@@ -28,7 +29,7 @@ namespace FgwMainProgram
             SetMachineValue(30, "", "Path", Path.GetDirectoryName(installedFile) + "\\");
             SetMachineValue(30, "", "ExeFileName", Path.GetFileName(installedFile));
             SetMachineValue(30, "Setup", "EditionCode", 1);
-            foreach (var entry in new[] { Tuple.Create(30, "YOUR_DECODE_KEY"), Tuple.Create(25, "X9JVfhLdlyVnL76X"), Tuple.Create(24, "X9JVfhLdlyVnL76X") })
+            foreach (var entry in new[] { Tuple.Create(30, "YOUR_DECODE_KEY"), Tuple.Create(23, "X9JVfhLdlyVnL76X"), Tuple.Create(25, "X9JVfhLdlyVnL76X"), Tuple.Create(24, "X9JVfhLdlyVnL76X") })
             {
                 SetMachineValue(entry.Item1, "Environment", "FgcServerURL", FGCStringUtil.Encode(serverUrl, entry.Item2));
                 SetMachineValue(entry.Item1, "Environment", "FgcServerURL_NetPrint", FGCStringUtil.Encode(netPrintUrl, entry.Item2));
@@ -94,6 +95,64 @@ namespace FgwMainProgram
             }
         }
 
+        /// <summary>
+        /// The caller of FgwCloud's resident mode: creates the command memory and the command mutex (owned by this
+        /// thread), runs FgwCloud's entry point on another thread (this process's command line must hold
+        /// /RESIDENT:START), then for each line of commands writes it into the memory and hands the mutex over until
+        /// the command has run; the text the command left in its own /MEM: goes to answers. /RESIDENT:END ends the
+        /// loop and is sent at the end of the input too. A command without /MEM: is given one second to be taken.
+        /// </summary>
+        public static int RunResident(TextReader commands, TextWriter answers)
+        {
+            Assembly fgwCloud = typeof(FGCMain).Assembly;
+            using (MemoryMappedFile memory = MemoryMappedFile.CreateNew(FGCCommonProductInfo.FGC_FGWR_COMMON_MEMORY_NAME, MemorySize))
+            using (var commandMutex = new Mutex(true, FGCCommonProductInfo.FGC_FGWR_MUTEX_NAME))
+            {
+                var resident = new Thread(() => fgwCloud.EntryPoint.Invoke(null, null));
+                resident.SetApartmentState(ApartmentState.STA);
+                resident.Start();
+                while (true)
+                {
+                    string command = commands.ReadLine() ?? "/RESIDENT:END";
+                    bool end = command.Contains("/RESIDENT:END");
+                    string text;
+                    Run(command.Split(' '), a =>
+                    {
+                        using (var stream = memory.CreateViewStream())
+                        {
+                            byte[] bytes = Encoding.UTF8.GetBytes(command + "\0");
+                            stream.Write(bytes, 0, bytes.Length);
+                        }
+                        commandMutex.ReleaseMutex();
+                        string memName = Switch(a, "/MEM:");
+                        DateTime until = DateTime.Now.AddSeconds(memName == null ? 1 : 60);
+                        while (DateTime.Now < until && resident.IsAlive && (memName == null || ReadText(memName) == ""))
+                        {
+                            Thread.Sleep(20);
+                        }
+                        if (!end) commandMutex.WaitOne();
+                        return 0;
+                    }, out text);
+                    if (end) break;
+                    answers.WriteLine("memory: " + text);
+                }
+                bool ended = resident.Join(60000);
+                answers.WriteLine(ended ? "resident mode ended" : "resident mode did not end");
+                return ended ? 0 : 1;
+            }
+        }
+
+        private static string ReadText(string memName)
+        {
+            using (var memory = MemoryMappedFile.OpenExisting(memName))
+            using (var stream = memory.CreateViewStream())
+            {
+                var bytes = new byte[MemorySize];
+                stream.Read(bytes, 0, bytes.Length);
+                return Encoding.UTF8.GetString(bytes).Split('\0')[0];
+            }
+        }
+
         private static string Switch(string[] args, string name)
         {
             foreach (string arg in args)
@@ -106,6 +165,7 @@ namespace FgwMainProgram
         /// <summary>
         /// FgwMainProgram.exe takes FgwCloud's own command line; FGW_SERVER_URL,
         /// FGW_NETPRINT_URL and FGW_IV (16 characters) give the server settings to write first.
+        /// With /RESIDENT:START it is the resident-mode caller: one FgwCloud command a line on standard input.
         /// </summary>
         [STAThread]
         public static int Main(string[] args)
@@ -117,6 +177,10 @@ namespace FgwMainProgram
                 WriteInstallerValues(new Uri(fgwCloud.CodeBase).LocalPath, serverUrl,
                     Environment.GetEnvironmentVariable("FGW_NETPRINT_URL") ?? serverUrl,
                     Environment.GetEnvironmentVariable("FGW_IV") ?? "0123456789abcdef");
+            }
+            if (Array.Exists(args, a => a.Contains("/RESIDENT:START")))
+            {
+                return RunResident(Console.In, Console.Out);
             }
             string text;
             // FgwCloud's Main reads Environment.GetCommandLineArgs(), which is this process's.
