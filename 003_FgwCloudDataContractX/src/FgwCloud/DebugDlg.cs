@@ -13,7 +13,7 @@ namespace FgwCloud
 
 		public DebugDlg(string strCmdLine)
 		{
-			this.Text = "筆ぐるめクラウドツール - デバッグ";
+			this.Text = FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - デバッグ";
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

@@ -24,7 +24,7 @@ namespace FgwCloud
 
 		public NetPrintDlg()
 		{
-			this.Text = "筆ぐるめクラウドツール - ネットプリント";
+			this.Text = FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - ネットプリント";
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -87,12 +87,12 @@ namespace FgwCloud
 			string strMail = textMail.Text.Trim();
 			if (!Regex.IsMatch(strMail, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
 			{
-				MessageBox.Show("メールアドレスを正しく入力してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("メールアドレスを正しく入力してください。", FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
 			if (strMail != textMailConfirm.Text.Trim())
 			{
-				MessageBox.Show("確認用のメールアドレスが一致しません。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("確認用のメールアドレスが一致しません。", FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
 			strEMail = strMail;

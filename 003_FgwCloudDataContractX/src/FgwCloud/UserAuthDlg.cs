@@ -19,7 +19,7 @@ namespace FgwCloud
 
 		public UserAuthDlg()
 		{
-			this.Text = "筆ぐるめクラウドツール - ログイン";
+			this.Text = FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - ログイン";
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -50,7 +50,7 @@ namespace FgwCloud
 			{
 				if (textMail.Text.Trim().Length == 0 || textPass.Text.Length == 0)
 				{
-					MessageBox.Show("メールアドレスとパスワードを入力してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					MessageBox.Show("メールアドレスとパスワードを入力してください。", FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					return;
 				}
 				strM = textMail.Text.Trim();
