@@ -59,7 +59,7 @@ namespace FgwCloud.Tests
         [Fact]
         public void PrintSendsTheUsageRecordWithTheUniqueCode()
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Calderen\\" + FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGW))
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(FGCCommonProductInfo.FGC_COMMON_REGKEY_FGW_HKCU + FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGW))
             {
                 key.SetValue("UniqueCode", "UNIQUE-CODE-0001");
             }
