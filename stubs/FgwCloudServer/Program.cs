@@ -4,6 +4,10 @@
 //   <mail> <password> [paid]          an account; "paid" turns on registration, cloud and contents for a year
 //   serial <serial> <yyyyMMdd>        a valid subscription serial with its limit date (99999999 = perpetual)
 //   iv <16 characters>                the subscription IV (the same text the client's FgcSubScriptionCheckCryptIv holds)
+//   group <filetype> <file>           public contents, each the bytes of <file> (relative to the accounts file):
+//   list <listtype> <filename> <file>   a group list (fggetcontentinfo), a public list (fgdownloadfilelist),
+//   file <filetype> <filename> <file>   a public file (fgdownloadbinaryfile) or a store file (fgdownloadstorefile)
+//   store <storeid> <filetype> <filename> <file>
 // Without the file there is no account and no valid serial. Runs until the process is stopped.
 using System;
 using System.Globalization;
@@ -38,7 +42,12 @@ namespace FgwCloudServer
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 string[] f = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                Func<int, byte[]> data = i => File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), f[i]));
                 if (f[0] == "iv" && f.Length == 2) server.SubscriptionIv = f[1];
+                else if (f[0] == "group" && f.Length == 3) server.AddGroupList(f[1], data(2));
+                else if (f[0] == "list" && f.Length == 4) server.AddPublicList(f[1], f[2], data(3));
+                else if (f[0] == "file" && f.Length == 4) server.AddPublicFile(f[1], f[2], data(3));
+                else if (f[0] == "store" && f.Length == 5) server.AddStoreFile(int.Parse(f[1]), f[2], f[3], data(4));
                 else if (f[0] == "serial" && f.Length == 3)
                     server.AddSubscription(f[1], f[2] == "99999999" ? DateTime.MaxValue : DateTime.ParseExact(f[2], "yyyyMMdd", CultureInfo.InvariantCulture));
                 else if (f.Length >= 2)

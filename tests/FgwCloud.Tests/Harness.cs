@@ -74,7 +74,10 @@ namespace FgwCloud.Tests
 
         private static Thread StartUi()
         {
-            var thread = new Thread(() => { foreach (Action a in Work.GetConsumingEnumerable()) a(); });
+            // Each run starts without the WinForms synchronization context that an earlier run's
+            // form or message box left on this thread (as in a fresh process): with it, the
+            // program's blocking waits on async downloads would wait for this very thread.
+            var thread = new Thread(() => { foreach (Action a in Work.GetConsumingEnumerable()) { SynchronizationContext.SetSynchronizationContext(null); a(); } });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();

@@ -800,6 +800,12 @@ namespace FgcManagerX
 					}
 				}
 
+				// The thumbnails go into a Layout, Backgr or Illust subfolder, which must exist first.
+				if(!Directory.Exists(strTargetDirectory + "\\" + dlTypeOld))
+				{
+					FgwCloud.FGCDirectoryIOUtil.CreateDirectory(strTargetDirectory + "\\" + dlTypeOld);
+				}
+
 				//新規サムネイルファイル
 				foreach(String str in instContents.lstDownloadThumb)
 				{
