@@ -126,8 +126,9 @@ namespace FgcManagerX
                 }
 
                 // The method returns only once every item has been handled; an item's failure
-                // shows only through the error counter.
-                await Task.WhenAll(tasks);
+                // shows only through the error counter. The caller blocks on this task, so the
+                // rest must not wait for the calling (dialog) thread.
+                await Task.WhenAll(tasks).ConfigureAwait(false);
 
             }
             catch (AggregateException e)
@@ -250,7 +251,7 @@ namespace FgcManagerX
                     tasks.Add(task);
                 }
 
-                await Task.WhenAll(tasks);
+                await Task.WhenAll(tasks).ConfigureAwait(false);
 
             }
             catch (AggregateException e)

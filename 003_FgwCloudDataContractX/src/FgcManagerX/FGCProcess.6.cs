@@ -396,7 +396,9 @@ namespace FgcManagerX
                 outRecordList.readFile(info.strFilePath);
 
                 FgwCloud.FgcUserDataInstruction instruct = new FgwCloud.FgcUserDataInstruction();
-                if (File.Exists(strLocalAdressFilePath))
+                // The earlier local list describes the local book, so it is used only while that
+                // book exists; without the book every record is downloaded.
+                if (File.Exists(strLocalAdressFilePath) && File.Exists(strCloudAdressFilePath))
                 {
                     FgwCloud.FGCXmlRecordListReader beforeLocalRecordList = new FgwCloud.FGCXmlRecordListReader();
                     beforeLocalRecordList.readFile(strLocalAdressFilePath);
