@@ -121,5 +121,16 @@ namespace FgwCloud.Tests
             if (error != null) throw error;
             return result;
         }
+
+        /// <summary>
+        /// Finalizes, on the UI thread, what earlier runs left. An FGCProcess deletes the files
+        /// under %TEMP%FgwCloud when it is finalized (one run per process in the product), and
+        /// Mono may find a stale reference to it on the waiting UI thread's stack and finalize it
+        /// during a later run.
+        /// </summary>
+        public static void Collect()
+        {
+            OnUi(() => { GC.Collect(); GC.WaitForPendingFinalizers(); return 0; }, null, DialogResult.OK);
+        }
     }
 }
