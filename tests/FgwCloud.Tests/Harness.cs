@@ -54,6 +54,7 @@ namespace FgwCloud.Tests
         /// </summary>
         public static int Run(out string memory, Action<Form> act, DialogResult answer, params string[] args)
         {
+            Collect();
             Boxes.Clear();
             string text = null;
             int code = OnUi(() => MainProgram.Run(args, a => new FGCMain().Run(new FGCManager(a)), out text), act, answer);
@@ -137,6 +138,17 @@ namespace FgwCloud.Tests
             int code = OnUi(() => MainProgram.Run(memoryOnly, a => new FGCMain().Run(new FGCManager(args)), out text), null, DialogResult.Yes);
             memory = text;
             return code;
+        }
+
+        /// <summary>
+        /// Finalizes, on the UI thread, what earlier runs left. An FGCProcess deletes the files
+        /// under %TEMP%FgwCloud when it is finalized (one run per process in the product), and
+        /// Mono may find a stale reference to it on the waiting UI thread's stack and finalize it
+        /// during a later run.
+        /// </summary>
+        public static void Collect()
+        {
+            OnUi(() => { GC.Collect(); GC.WaitForPendingFinalizers(); return 0; }, null, DialogResult.OK);
         }
     }
 }
