@@ -8,6 +8,7 @@ using System;
 using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using FgwCloud;
@@ -100,9 +101,12 @@ namespace FgwMainProgram
         /// <summary>
         /// The caller of FgwCloud's resident mode: creates the command memory and the command mutex (owned by this
         /// thread), runs FgwCloud's entry point on another thread (this process's command line must hold
-        /// /RESIDENT:START), then for each line of commands writes it into the memory and hands the mutex over until
-        /// the command has run; the text the command left in its own /MEM: goes to answers. /RESIDENT:END ends the
-        /// loop and is sent at the end of the input too. A command without /MEM: is given one second to be taken.
+        /// /RESIDENT:START), hands the mutex over, then for each line of commands writes it into the memory; the text
+        /// the command left in its own /MEM: goes to answers. /RESIDENT:END ends the loop and is sent at the end of
+        /// the input too. A command without /MEM: is given one second to be taken.
+        /// Mono's mutex is not fair: the resident loop takes it back at once after each command, so the caller
+        /// never waits for it again; it blanks the command memory once a command has answered (an empty command does
+        /// nothing) and gives a repeat still running a second before the command's own memory goes.
         /// </summary>
         public static int RunResident(TextReader commands, TextWriter answers)
         {
@@ -113,6 +117,15 @@ namespace FgwMainProgram
                 var resident = new Thread(() => fgwCloud.EntryPoint.Invoke(null, null));
                 resident.SetApartmentState(ApartmentState.STA);
                 resident.Start();
+                Action<string> write = command =>
+                {
+                    using (var stream = memory.CreateViewStream())
+                    {
+                        byte[] bytes = Encoding.UTF8.GetBytes(command + "\0");
+                        stream.Write(bytes, 0, bytes.Length);
+                    }
+                };
+                bool owned = true;
                 while (true)
                 {
                     string command = commands.ReadLine() ?? "/RESIDENT:END";
@@ -120,29 +133,30 @@ namespace FgwMainProgram
                     string text;
                     Run(command.Split(' '), a =>
                     {
-                        using (var stream = memory.CreateViewStream())
-                        {
-                            byte[] bytes = Encoding.UTF8.GetBytes(command + "\0");
-                            stream.Write(bytes, 0, bytes.Length);
-                        }
-                        commandMutex.ReleaseMutex();
+                        write(command);
+                        if (owned) { commandMutex.ReleaseMutex(); owned = false; }
                         string memName = Switch(a, "/MEM:");
                         DateTime until = DateTime.Now.AddSeconds(memName == null ? 1 : 60);
                         while (DateTime.Now < until && resident.IsAlive && (memName == null || ReadText(memName) == ""))
                         {
                             Thread.Sleep(20);
                         }
-                        if (!end) commandMutex.WaitOne();
+                        if (!end) { write(""); Thread.Sleep(1000); }
                         return 0;
                     }, out text);
                     if (end) break;
                     answers.WriteLine("memory: " + text);
+                    answers.Flush();
                 }
                 bool ended = resident.Join(60000);
                 answers.WriteLine(ended ? "resident mode ended" : "resident mode did not end");
+                answers.Flush();
                 return ended ? 0 : 1;
             }
         }
+
+        [DllImport("libc")]
+        private static extern void _exit(int status);
 
         private static string ReadText(string memName)
         {
@@ -182,7 +196,11 @@ namespace FgwMainProgram
             }
             if (Array.Exists(args, a => a.Contains("/RESIDENT:START")))
             {
-                return RunResident(Console.In, Console.Out);
+                int resident = RunResident(Console.In, Console.Out);
+                // FgwCloud's FGCProcess restores the cursor in its finalizer, which blocks Mono's
+                // shutdown once the resident UI thread has gone: leave without running finalizers.
+                if (Type.GetType("Mono.Runtime") != null) _exit(resident);
+                return resident;
             }
             string text;
             // FgwCloud's Main reads Environment.GetCommandLineArgs(), which is this process's.

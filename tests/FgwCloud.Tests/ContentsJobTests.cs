@@ -28,12 +28,18 @@ namespace FgwCloud.Tests
             Seed();
         }
 
-        protected ContentsTestBase() { Dispose(); }
+        // The layout tests put their own group list on the shared server: seed again each test.
+        protected ContentsTestBase() { Dispose(); Seed(); }
 
         public void Dispose()
         {
             Settle();
-            if (Directory.Exists(Common)) Directory.Delete(Common, true);
+            // Nothing left by earlier runs (of this process or an earlier one): the common and
+            // user folders and the group configuration files.
+            foreach (string dir in new[] { Common, FGCFgwDirectoryUtil.FGWUSER, FGCFgwDirectoryUtil.GetFgwSpecialFolder(13, 30, false), FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false) })
+            {
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            }
         }
 
         // An FGCProcess's finalizer empties the whole %TEMP%FgwCloud folder; the program meets it

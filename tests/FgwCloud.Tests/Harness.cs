@@ -122,7 +122,7 @@ namespace FgwCloud.Tests
                     catch (InvalidOperationException) { }
                 }
             }
-            if (error != null) throw error;
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
             return result;
         }
 
