@@ -46,7 +46,7 @@ namespace FgwCloud.Tests
         /// <summary>No local cloud books, layouts or lists (as on another PC); the main program's data folder.</summary>
         public static void NewMachine()
         {
-            foreach (string dir in new[] { FGCFgwDirectoryUtil.FGWUSER, Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Calderen" })
+            foreach (string dir in new[] { FGCFgwDirectoryUtil.FGWUSER, FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false) })
             {
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }

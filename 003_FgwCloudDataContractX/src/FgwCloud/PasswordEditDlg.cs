@@ -20,7 +20,7 @@ namespace FgwCloud
 
 		public PasswordEditDlg(string strMessage)
 		{
-			this.Text = "筆ぐるめクラウドツール - パスワードの入力";
+			this.Text = FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - パスワードの入力";
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

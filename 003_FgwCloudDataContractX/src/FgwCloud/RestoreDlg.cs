@@ -42,7 +42,7 @@ namespace FgwCloud
 			this.bProductVersion = bProductVersion;
 			this.bLayout = bLayout;
 
-			this.Text = bLayout ? "筆ぐるめクラウドツール - レイアウトを戻す" : "筆ぐるめクラウドツール - 住所録を戻す";
+			this.Text = bLayout ? FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - レイアウトを戻す" : FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD + " - 住所録を戻す";
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -125,7 +125,7 @@ namespace FgwCloud
 			}
 			catch (Exception ex)
 			{
-				MessageBox.Show("一覧を読み込めませんでした。\r\n" + ex.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show("一覧を読み込めませんでした。\r\n" + ex.Message, FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGWCLOUD, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			foreach (string[] item in lstItems)
 			{
