@@ -86,13 +86,7 @@ namespace FgwMainProgram
                 memoryText = null;
                 if (memory != null)
                 {
-                    using (var stream = memory.CreateViewStream())
-                    {
-                        var bytes = new byte[MemorySize];
-                        stream.Read(bytes, 0, bytes.Length);
-                        Encoding encoding = Array.Exists(args, a => a.StartsWith("/SUBSCRIPTIONINFO")) ? Encoding.GetEncoding("shift_jis") : Encoding.UTF8;
-                        memoryText = encoding.GetString(bytes).Split('\0')[0];
-                    }
+                    memoryText = ReadText(memory, Array.Exists(args, a => a.StartsWith("/SUBSCRIPTIONINFO")) ? Encoding.GetEncoding("shift_jis") : Encoding.UTF8);
                     memory.Dispose();
                 }
             }
@@ -161,11 +155,19 @@ namespace FgwMainProgram
         private static string ReadText(string memName)
         {
             using (var memory = MemoryMappedFile.OpenExisting(memName))
+            {
+                return ReadText(memory, Encoding.UTF8);
+            }
+        }
+
+        /// <summary>The memory's text up to the first NUL.</summary>
+        private static string ReadText(MemoryMappedFile memory, Encoding encoding)
+        {
             using (var stream = memory.CreateViewStream())
             {
                 var bytes = new byte[MemorySize];
                 stream.Read(bytes, 0, bytes.Length);
-                return Encoding.UTF8.GetString(bytes).Split('\0')[0];
+                return encoding.GetString(bytes).Split('\0')[0];
             }
         }
 

@@ -48,18 +48,16 @@ namespace FgwCloud.Tests
         {
             foreach (string dir in new[] { FGCFgwDirectoryUtil.FGWUSER, FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false) })
             {
-                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                FGCDirectoryIOUtil.Delete(dir, true);
             }
             Directory.CreateDirectory(FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false));
         }
 
         /// <summary>
-        /// Runs FgwCloud once what earlier runs left is finalized (see Fgw.Collect); dialogs go to
-        /// act, message boxes are answered with answer.
+        /// Runs FgwCloud; dialogs go to act, message boxes are answered with answer.
         /// </summary>
         public static int Run(Action<Form> act, DialogResult answer, params string[] args)
         {
-            Fgw.Collect();
             string memory;
             return Fgw.Run(out memory, act, answer, args);
         }

@@ -25,7 +25,6 @@ namespace FgwCloud.Tests
         {
             Fgw.Server.AddAccount(Mail, "pw", paid: true);
             Token = Fgw.Server.IssueToken(Mail);
-            Seed();
         }
 
         // The layout tests put their own group list on the shared server: seed again each test.
@@ -33,32 +32,24 @@ namespace FgwCloud.Tests
 
         public void Dispose()
         {
-            Settle();
+            Fgw.Collect();
             // Nothing left by earlier runs (of this process or an earlier one): the common and
             // user folders and the group configuration files.
             foreach (string dir in new[] { Common, FGCFgwDirectoryUtil.FGWUSER, FGCFgwDirectoryUtil.GetFgwSpecialFolder(13, 30, false), FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false) })
             {
-                if (Directory.Exists(dir)) Directory.Delete(dir, true);
+                FGCDirectoryIOUtil.Delete(dir, true);
             }
-        }
-
-        // An FGCProcess's finalizer empties the whole %TEMP%FgwCloud folder; the program meets it
-        // at its exit, but in this one test process an earlier run's instance could be finalized
-        // during a later run, so each run starts and ends with the finalizers done.
-        static void Settle()
-        {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
         }
 
         protected static int Run(params string[] args) { return Run(null, args); }
 
         protected static int Run(Action<Form> act, params string[] args)
         {
+            // Fgw.Run finalizes what earlier runs left before it starts; this run's leftovers go
+            // before the test reads the files.
             string memory;
-            Settle();
             try { return Fgw.Run(out memory, act, DialogResult.OK, args); }
-            finally { Settle(); }
+            finally { Fgw.Collect(); }
         }
 
         static byte[] Utf8(string s) { return Encoding.UTF8.GetBytes(s); }

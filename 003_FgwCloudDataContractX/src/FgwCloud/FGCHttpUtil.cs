@@ -43,11 +43,11 @@ namespace FgwCloud
 				{
 					request.Method = "POST";
 					byte[] body;
+					byte[] json = new UTF8Encoding(false).GetBytes((srJsonBody != null) ? srJsonBody.ReadToEnd() : "");
 					int nBodyType = nFormType & 0xFF;
 					if (nBodyType == (int)HTTP_AUTH_TYPE.eFORMTYPE_JSON)
 					{
-						string strJson = (srJsonBody != null) ? srJsonBody.ReadToEnd() : "";
-						body = new UTF8Encoding(false).GetBytes(strJson);
+						body = json;
 						request.ContentType = "application/json; charset=utf-8";
 					}
 					else
@@ -56,8 +56,7 @@ namespace FgwCloud
 						MemoryStream msBody = new MemoryStream();
 						if (nBodyType == (int)HTTP_AUTH_TYPE.eFORMTYPE_NETPRINT)
 						{
-							string strJson = (srJsonBody != null) ? srJsonBody.ReadToEnd() : "";
-							WritePart(msBody, strBoundary, "json", null, "application/json; charset=utf-8", new UTF8Encoding(false).GetBytes(strJson));
+							WritePart(msBody, strBoundary, "json", null, "application/json; charset=utf-8", json);
 							if (fgcInfo != null && fgcInfo.strRequestVersion != null)
 							{
 								WritePart(msBody, strBoundary, "version", null, null, Encoding.UTF8.GetBytes(fgcInfo.strRequestVersion));
