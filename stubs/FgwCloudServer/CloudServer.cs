@@ -1,7 +1,10 @@
 // Stand-in of the suite's cloud server (the cloud API FgwCloud.exe calls: fg* names, the old V1 names and the
 // net-print FileRegistrationApi), on HttpListener at http://127.0.0.1:<port>/. Everything it serves is kept in
 // memory and put in by the caller (a test, or Program's accounts file): accounts, subscription serials, public
-// contents. By default there is no account and every service, registration and subscription is off.
+// contents. By default there is no account and every service, registration and subscription is off. The paid
+// services (cloud storage, contents download) and valid serials come only from a test's own AddAccount(paid: true)
+// and AddSubscription calls; the accounts file gives registration flags alone, so there FgwCloud's cloud uploads,
+// locks and deletes get 403 status 5, dlc packages too, and every serial is answered as not valid.
 // Answers: JSON with "status" and "message" ("" when fine); lists, files and group lists as raw bytes (V1: base64).
 // Errors: 401 status 1 (unknown account or token), 403 status 5 (service not enabled or expired),
 // 404 status 4 (no such file or API), 400 status 9 (bad request). V1 answers keep HTTP 200 and put it in "Status".
@@ -16,7 +19,7 @@ using System.Threading;
 
 namespace FgwCloudServer
 {
-    /// <summary>One account of the stand-in. AddAccount(paid: true) turns every flag on with limits a year ahead.</summary>
+    /// <summary>One account of the stand-in. AddAccount(paid: true), a test's own call, turns every flag on with limits a year ahead.</summary>
     public class CloudAccount
     {
         public string Mail { get; set; }

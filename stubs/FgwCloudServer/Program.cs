@@ -1,20 +1,23 @@
 // Stand-in of the suite's cloud server: console entry for manual runs.
 //   mono FgwCloudServer.exe <port> [<accounts file>]        (port 0 = pick a free one; the base URL is printed)
 // Accounts file: plain UTF-8 text, one entry a line; blank lines and lines starting with '#' are skipped.
-//   <mail> <password> [paid]          an account; "paid" turns on registration, cloud and contents for a year
-//   <mail> <password> <flag> ...      an account with only the named registration flags on (userregist productregist cloudenable)
-//   serial <serial> <yyyyMMdd>        a valid subscription serial with its limit date (99999999 = perpetual)
+//   <mail> <password> [<flag> ...]    an account with the named registration flags on (userregist productregist cloudenable)
 //   iv <16 characters>                the subscription IV (the same text the client's FgcSubScriptionCheckCryptIv holds);
 //                                     default: FGW_IV from the environment, else the main-program stand-in's default
 //   apiversion <n.n>                  what fgcheckversion answers (default 3.0)
+//   ranking <type> <filename> ...     what fggetuseinfo answers for <type> (layoutprintcount, layoutsheetcount), best first
 //   group <filetype> <file>           public contents, each the bytes of <file> (relative to the accounts file):
 //   list <listtype> <filename> <file>   a group list (fggetcontentinfo), a public list (fgdownloadfilelist),
 //   file <filetype> <filename> <file>   a public file (fgdownloadbinaryfile) or a store file (fgdownloadstorefile)
 //   store <storeid> <filetype> <filename> <file>
-// Without the file there is no account and no valid serial. Runs until the process is stopped.
+// The cloud storage and contents download services are paid, and subscriptions are sold: this form turns on
+// neither for any account and knows no valid serial (only a test's own AddAccount(paid: true) and AddSubscription
+// calls do). So FgwCloud's uploads, locks and deletes of cloud books and layouts are refused ("cloud" not in force),
+// contents packages are refused ("contents" not in force) and /SUBSCRIPTIONINFO answers SUBSCRIPTION_NG.
+// Without the file there is no account. Runs until the process is stopped.
 using System;
-using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace FgwCloudServer
@@ -51,12 +54,11 @@ namespace FgwCloudServer
                 else if (f[0] == "list" && f.Length == 4) server.AddPublicList(f[1], f[2], data(3));
                 else if (f[0] == "file" && f.Length == 4) server.AddPublicFile(f[1], f[2], data(3));
                 else if (f[0] == "store" && f.Length == 5) server.AddStoreFile(int.Parse(f[1]), f[2], f[3], data(4));
-                else if (f[0] == "serial" && f.Length == 3)
-                    server.AddSubscription(f[1], f[2] == "99999999" ? DateTime.MaxValue : DateTime.ParseExact(f[2], "yyyyMMdd", CultureInfo.InvariantCulture));
+                else if (f[0] == "ranking" && f.Length >= 3) server.SetRanking(f[1], f.Skip(2).ToArray());
                 else if (f[0] == "apiversion" && f.Length == 2) server.ApiVersion = f[1];
                 else if (f.Length >= 2)
                 {
-                    CloudAccount a = server.AddAccount(f[0], f[1], f.Length > 2 && f[2] == "paid");
+                    CloudAccount a = server.AddAccount(f[0], f[1]);
                     for (int i = 2; i < f.Length; i++)
                     {
                         if (f[i] == "userregist") a.UserRegist = true;

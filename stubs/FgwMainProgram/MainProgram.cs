@@ -1,9 +1,10 @@
 // Stand-in for the part of the suite's main program that starts FgwCloud.exe: it writes the
-// installer's registry values, creates the named shared memory (/MEM:) and holds the mutex
-// (/MUTEX:) while FgwCloud runs, then reads the answer from the memory. Mono sees named memory
-// and mutexes only inside one process, so FgwCloud's entry point runs in this process, with the
-// mutex held on another thread. In resident mode (/RESIDENT:START) it is also the caller that hands FgwCloud its
-// commands through the command memory under the command mutex.
+// installer's registry values and what the installed main program sets up for the user, creates
+// the named shared memory (/MEM:) and holds the mutex (/MUTEX:) while FgwCloud runs, then reads
+// the answer from the memory. Mono sees named memory and mutexes only inside one process, so
+// FgwCloud's entry point runs in this process, with the mutex held on another thread. In resident
+// mode (/RESIDENT:START) it is also the caller that hands FgwCloud its commands through the
+// command memory under the command mutex.
 using System;
 using System.IO;
 using System.IO.MemoryMappedFiles;
@@ -36,6 +37,23 @@ namespace FgwMainProgram
                 SetMachineValue(entry.Item1, "Environment", "FgcServerURL_NetPrint", FGCStringUtil.Encode(netPrintUrl, entry.Item2));
                 SetMachineValue(entry.Item1, "Environment", "FgcSubScriptionCheckCryptIv", FGCStringUtil.Encode(iv, entry.Item2));
             }
+            WriteUserSetup();
+        }
+
+        /// <summary>
+        /// What the installed main program has for the user before FgwCloud runs: the user's product key (whose
+        /// UniqueCode FgwCloud fills in), the version-30 local application-data folder, and, when none is there, the
+        /// group configuration UAddres.ginfo naming the cloud address-book group.
+        /// </summary>
+        public static void WriteUserSetup()
+        {
+            Registry.CurrentUser.CreateSubKey(FGCCommonProductInfo.FGC_COMMON_REGKEY_FGW_HKCU + FGCCommonProductInfo.FGC_COMMON_PRODUCT_NAME_FGW).Close();
+            Directory.CreateDirectory(FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false));
+            string groups = FGCFgwDirectoryUtil.GetFgwSpecialFolder(13, 30, false);
+            if (File.Exists(groups + "\\UAddres.ginfo")) return;
+            Directory.CreateDirectory(groups);
+            File.WriteAllText(groups + "\\UAddres.ginfo",
+                "[AddrGroupAttributes]\r\nCount=1\r\nGroup1=\"cloud\",\"%USER_CLOUDADDRESSBOOKS%\\FgcGroup06\"\r\n", new UTF8Encoding(true));
         }
 
         /// <summary>Writes an HKLM value where FGCRegistryUtil reads it (DWORD for an int).</summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using FgcManagerX;
+using FgwMainProgram;
 using Xunit;
 
 namespace FgwCloud.Tests
@@ -32,9 +33,6 @@ namespace FgwCloud.Tests
             NewMachine();
             FGCRegistryUtil.SetRegValueInt("Environment", "OldversionCloudAddressConvert", 30, 1);
             FGCRegistryUtil.SetRegValueInt("Environment", "OldversionCloudLayoutConvert", 30, 1);
-            string ini = FGCFgwDirectoryUtil.GetFgwSpecialFolder(13, 30, false);
-            Directory.CreateDirectory(ini);
-            File.WriteAllText(ini + "\\UAddres.ginfo", "[AddrGroupAttributes]\r\nCount=1\r\nGroup1=\"cloud\",\"%USER_CLOUDADDRESSBOOKS%\\FgcGroup06\"\r\n", new UTF8Encoding(true));
             Fgw.Server.AddGroupList("slayout", Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<GroupList formatVersion=\"1.0\" createDate=\"" + Stamp + "\" updateDate=\"" + Stamp + "\">\n"
                 + "  <Group id=\"6\" name=\"cloud\" order=\"1\" type=\"cloud\" readPriority=\"0\" icon=\"\" path=\"%USER_CLOUDLAYOUTS%\\FgcGroup006\" fileListName=\"" + LayoutList + "\" />\n</GroupList>\n"));
             File.Delete(FGCFgwDirectoryUtil.GetFgwSpecialFolder(1, 30, true) + "\\GroupList_windows_30_01_slayout.xml");
@@ -43,14 +41,14 @@ namespace FgwCloud.Tests
             return Fgw.Server.IssueToken(mail);
         }
 
-        /// <summary>No local cloud books, layouts or lists (as on another PC); the main program's data folder.</summary>
+        /// <summary>No local cloud books, layouts or lists (as on another PC); what the main-program stand-in sets up for the user.</summary>
         public static void NewMachine()
         {
             foreach (string dir in new[] { FGCFgwDirectoryUtil.FGWUSER, FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false) })
             {
                 FGCDirectoryIOUtil.Delete(dir, true);
             }
-            Directory.CreateDirectory(FGCFgwDirectoryUtil.GetFgwSpecialFolder(15, 30, false));
+            MainProgram.WriteUserSetup();
         }
 
         /// <summary>
