@@ -105,7 +105,10 @@ namespace FgwCloud.Tests
             using (var zip = new ZipFile(Encoding.GetEncoding(932)))
             using (var ms = new MemoryStream())
             {
-                zip.Password = new FGCProcess(false, 30).GetPInfo1() + s.GetAccount(Mail).ZipPassword;
+                // Kept from clearing the temp folder, which its finalizer would do during a later run.
+                var process = new FGCProcess(false, 30);
+                process.SetClearTempDirectory(false);
+                zip.Password = process.GetPInfo1() + s.GetAccount(Mail).ZipPassword;
                 zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 zip.AddEntry("pkg1.exe", Package);
                 zip.Save(ms);

@@ -185,6 +185,9 @@ namespace FgwCloud
             String strGroupFileName;
             // One manager serves every group and subgroup of this category.
             FgcManagerX.FGCProcess FgcProcManager = new FgcManagerX.FGCProcess(true, 30);
+            // The run's own FGCProcess clears the temp folder; this one, once collected, would
+            // otherwise empty it while the next category's list files are still in use.
+            FgcProcManager.SetClearTempDirectory(false);
             for (int nCnt = 0; listContents.ofcmGroupList.Group.Count > nCnt; nCnt++)
             {
                 //キャンセルが押された
