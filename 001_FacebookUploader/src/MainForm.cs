@@ -263,14 +263,22 @@ namespace FacebookUploader
                 {
                     // The link is read and stored before the completion notice below, because a
                     // successful notice closes the form and FormClosed opens ImageLinkUrl.
-                    dynamic result = e.GetResultData();
-                    dynamic uploadParam = new ExpandoObject();
-                    uploadParam.fields = "link";
-                    // URLを取得
-                    var photoResponse = FacebookClient.Get(string.Format("/v2.9/{0}", result.id), uploadParam);
-                    // The post returns only the photo id, so a second request reads the photo's
-                    // link field by that id.
-                    ImageLinkUrl = new Uri(photoResponse.link);
+                    try
+                    {
+                        dynamic result = e.GetResultData();
+                        dynamic uploadParam = new ExpandoObject();
+                        uploadParam.fields = "link";
+                        // URLを取得
+                        var photoResponse = FacebookClient.Get(string.Format("/v2.9/{0}", result.id), uploadParam);
+                        // The post returns only the photo id, so a second request reads the photo's
+                        // link field by that id.
+                        ImageLinkUrl = new Uri(photoResponse.link);
+                    }
+                    catch (Exception)
+                    {
+                        // Without a link the upload still completes and no browser is opened.
+                        ImageLinkUrl = null;
+                    }
                 }
 
                 // ログ表示
