@@ -180,6 +180,12 @@ namespace FgwCloud.Tests
             Directory.CreateDirectory(dest);
             Assert.Equal(0, Run("/DL", "/LAYT", "/FNAME:pkg1.zip", "/DIR:" + dest, "/TOKEN:" + Token));
             Assert.Equal(Package, File.ReadAllBytes(Path.Combine(dest, "pkg1.exe")));
+
+            // "/UP" inside the folder's path is part of a value, not the upload switch.
+            string updates = Path.Combine(Fgw.Root, "UPDATES");
+            Directory.CreateDirectory(updates);
+            Assert.Equal(0, Run("/DL", "/LAYT", "/FNAME:pkg1.zip", "/DIR:" + updates, "/TOKEN:" + Token));
+            Assert.Equal(Package, File.ReadAllBytes(Path.Combine(updates, "pkg1.exe")));
         }
 
         [Fact]

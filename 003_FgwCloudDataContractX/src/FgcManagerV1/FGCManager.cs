@@ -25,14 +25,15 @@ namespace FgcManagerV1
 		/// </summary>
 		public FGCManager(string[] strCmds)
 		{
-			// Every argument is appended with no separator. The flag tests below search this
+			// Every argument, up to its first colon, is appended with no separator, so switch
+			// values are left out. The flag tests below search this
 			// joined text, so a flag is found wherever it appears in it, whichever argument it
 			// came from.
 			string strparam = "";
 
 			foreach (string strcmd in strCmds)
 			{
-				strparam += strcmd;
+				strparam += strcmd.Split(':')[0];
 				if (strcmd.IndexOf("/TOKEN:") != -1)					//認証トークン取得用の認証
 				{
 					// The value is everything after the first colon, so any later colons are kept.

@@ -32,8 +32,8 @@ namespace FgcManagerX
 		/// </summary>
 		public FGCManager(string[] strCmds)
 		{
-			// All arguments are joined with no separator, so the mode checks below match a switch
-			// name anywhere in the joined text, even inside another argument's value.
+			// All arguments are joined with no separator, each without its value except where a
+			// check below reads it, so the mode checks match a switch name from any argument.
 			string strCmdLine = "";
 			// Stays FGCMAPI_NONE when no mode switch matches, so Run does nothing for unknown
 			// input.
@@ -43,8 +43,7 @@ namespace FgcManagerX
 			// the field of the earliest branch.
 			foreach (string strPara in strCmds)
 			{
-				// The joined text is kept later as strExeCmdLine for the debug dialog.
-				strCmdLine += strPara;
+				strCmdLine += (strPara.IndexOf(':') == -1 || strPara.StartsWith("/SERVICETYPE:") || strPara.StartsWith("/RESIDENT:")) ? strPara : strPara.Substring(0, strPara.IndexOf(':') + 1);
 				if (strPara.IndexOf("/TOKEN:") != -1)
 				{
 					//認証トークン
@@ -421,7 +420,7 @@ namespace FgcManagerX
 			}
 
 			//コマンドラインを保持しておく
-			fgcInfo.strExeCmdLine = strCmdLine;
+			fgcInfo.strExeCmdLine = string.Concat(strCmds);
 
 		}
 		#endregion
