@@ -48,8 +48,14 @@ namespace FgcManagerV1
             // Tempディレクトリの削除
             if (bClearTempDirectory)
             {
-                DirectoryInfo di = new DirectoryInfo(TEMPDIR);
-                di.Delete(true);
+                try
+                {
+                    DirectoryInfo di = new DirectoryInfo(TEMPDIR);
+                    di.Delete(true);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -282,7 +288,7 @@ namespace FgcManagerV1
                 // Base64デコードしてファイル生成
                 byte[] decodeByte = Convert.FromBase64String(reqData.FileList);
 
-                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
                 hOpen.Close();
 
@@ -327,7 +333,7 @@ namespace FgcManagerV1
                 // Base64デコードしてファイル生成
                 byte[] decodeByte = Convert.FromBase64String(reqData.FileData);
 
-                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
                 hOpen.Close();
 
@@ -370,7 +376,7 @@ namespace FgcManagerV1
                 // Base64デコードしてファイル生成
                 byte[] decodeByte = Convert.FromBase64String(reqData.FileData);
 
-                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
                 hOpen.Close();
 
@@ -869,7 +875,7 @@ namespace FgcManagerV1
             }
             else
             {
-                strListPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\files\\users\\" + LocalGetUserDirectory(fgcInfo) + "FgcFileList_Address.ginfo";
+                strListPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\files\\users\\" + LocalGetUserDirectory(fgcInfo) + "\\FgcFileList_Address.ginfo";
             }
 
             // 復元ダイアログ
