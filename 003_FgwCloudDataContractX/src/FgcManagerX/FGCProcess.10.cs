@@ -114,9 +114,7 @@ namespace FgcManagerX
                                 if (FGCApiDownloadBinaryFile(ref fgcInfoR, false) != 0) nAsyncDownloadErrorCount++;
                                 break;
                             case 6:
-                                // The result of a store download is not counted, so a failure here
-                                // never raises the error count.
-                                FGCApiDownloadStoreFile(ref fgcInfoR);
+                                if (FGCApiDownloadStoreFile(ref fgcInfoR) != 0) nAsyncDownloadErrorCount++;
                                 break;
                         }
 
@@ -149,7 +147,7 @@ namespace FgcManagerX
             {
                 case 2:
                 case 3:
-                    string upPathx = GetPInfo3("userfile", fgcInfo[0].strToken);
+                    string upPathx = fgcInfo.Length > 0 ? GetPInfo3("userfile", fgcInfo[0].strToken) : "";
 
                     break;
             }
@@ -159,9 +157,9 @@ namespace FgcManagerX
             nAsyncUploadErrorCount = 0;
 
             // Wait allows 60 seconds per item, for example 5 items give 300000 ms; if that time
-            // runs out, the tasks keep running and the count is read as it stands. An empty array
-            // gives a zero timeout.
-            AsyncUploadFileRun(fgcInfo, nMode).Wait(fgcInfo.Length * 60000);
+            // runs out, the tasks keep running and the call fails. An empty array gives a zero
+            // timeout.
+            if (!AsyncUploadFileRun(fgcInfo, nMode).Wait(fgcInfo.Length * 60000)) return 102;
 
             // Any single failed item makes the whole batch return 102.
             if (nAsyncUploadErrorCount > 0) return 102;
@@ -192,7 +190,7 @@ namespace FgcManagerX
                         switch (nMode)
                         {
                             case 1: //外部レイアウトファイルリストアップロード
-                                FGCApiUpdateFileList(ref fgcInfoR);
+                                if (FGCApiUpdateFileList(ref fgcInfoR) != 0) nAsyncUploadErrorCount++;
                                 break;
 
                             case 2:
@@ -217,9 +215,7 @@ namespace FgcManagerX
                                     fgcInfoR.strFileName = Path.GetFileName(fgcInfoR.strFilePath);
                                     fgcInfoR.strDirectory = Path.GetDirectoryName(fgcInfoR.strFilePath);
                                 }
-                                // Upload results are not counted; only a failed pack raises
-                                // nAsyncUploadErrorCount.
-                                FGCApiUploadBinaryFile(ref fgcInfoR);
+                                if (FGCApiUploadBinaryFile(ref fgcInfoR) != 0) nAsyncUploadErrorCount++;
                                 break;
 
                             case 3: //外部レイアウトアップロード
@@ -242,7 +238,7 @@ namespace FgcManagerX
                                     fgcInfoR.strDirectory = Path.GetDirectoryName(fgcInfoR.strFilePath);
                                 }
                                 //外部レイアウトアップロード
-                                FGCApiUploadBinaryFile(ref fgcInfoR);
+                                if (FGCApiUploadBinaryFile(ref fgcInfoR) != 0) nAsyncUploadErrorCount++;
                                 break;
                         }
 
