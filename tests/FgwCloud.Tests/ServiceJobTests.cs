@@ -53,6 +53,7 @@ namespace FgwCloud.Tests
             Assert.Equal(File.ReadAllBytes(picture), sent.File);
             Assert.Matches(new Regex(@"^\d{14}\.jpg$"), sent.FileName);
             Assert.Equal(Mail, sent.Params["email"]);
+            Assert.Matches("^[0-9a-f]{40}$", sent.Params["userIdentifer"]);
         }
 
         [Fact]

@@ -833,9 +833,6 @@ namespace FgcManagerX
                 // parameter object passed below.
                 String strRequestVersion = FGCRegistryUtil.GetRegValueString("Environment", "FgcNetPrintApiVersion", this.pdtContainer.PRODUCT_VERSION_FGW, true, "1.0");
                 fgcInfo.strRequestVersion = strRequestVersion;
-                // This overwrites the user identifier assigned two lines earlier, so the version
-                // string is what gets sent as userIdentifer.
-                reqDeleteFile.userIdentifer = strRequestVersion;
 
                 MemoryStream msRequest = new MemoryStream();
                 reqSerializer.WriteObject(msRequest, reqDeleteFile);
