@@ -68,6 +68,11 @@ namespace FgcManagerX
 						{
 							return ret;
 						}
+						if(!infoDownLoadRecord.fgcLckVal.bLockSuccess)
+						{
+							MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);
+							return FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS;
+						}
 					}
 					else
 					{
@@ -173,16 +178,21 @@ namespace FgcManagerX
 
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncDownloadFile(listInfo.ToArray(), 4);
+						ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+						{
+							return ret;
+						}
 						listInfo.RemoveRange(0, listInfo.Count);
 					}
 				}
 
 				if(listInfo.Count > 0)
 				{
-					if(FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS < AsyncDownloadFile(listInfo.ToArray(), 4))
+					ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 					{
-						throw new System.Exception();
+						return ret;
 					}
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
@@ -202,13 +212,21 @@ namespace FgcManagerX
 
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncDownloadFile(listInfo.ToArray(), 4);
+						ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+						{
+							return ret;
+						}
 						listInfo.RemoveRange(0, listInfo.Count);
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 4);
+					ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+					{
+						return ret;
+					}
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
 
@@ -249,13 +267,21 @@ namespace FgcManagerX
 					listInfo.Add(paramInfoUpload);
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncUploadFile(listInfo.ToArray(), 2);
+						ret = AsyncUploadFile(listInfo.ToArray(), 2);
+						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+						{
+							return ret;
+						}
 						listInfo.RemoveRange(0, listInfo.Count);
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncUploadFile(listInfo.ToArray(), 2);
+					ret = AsyncUploadFile(listInfo.ToArray(), 2);
+					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+					{
+						return ret;
+					}
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
 
@@ -291,7 +317,11 @@ namespace FgcManagerX
 				infoUpdateList.strToken = strToken;
 				infoUpdateList.strFileType = "recordlist";
 				infoUpdateList.dtSyncTime = dtStart;
-				FGCApiUpdateFileList(ref infoUpdateList);
+				ret = FGCApiUpdateFileList(ref infoUpdateList);
+				if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
+				{
+					return ret;
+				}
 			}
 			catch(Exception e)
 			{
