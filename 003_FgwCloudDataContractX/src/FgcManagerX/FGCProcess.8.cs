@@ -356,10 +356,14 @@ namespace FgcManagerX
                         FGCApiUnLockFile(ref fgcLockInfo, fgcLockInfo.strFileType);
                         //再度ロック取得
                         ret = FGCApiLockFile(ref fgcLockInfo, fgcLockInfo.strFileType);
-                        // bLockSuccess is not checked after the second attempt, so a zero ret
-                        // alone is taken as holding the lock.
+                        // Both ret and bLockSuccess are checked after the second attempt.
                         if (ret != 0)
                         {
+                            return ret;
+                        }
+                        if (fgcLockInfo.fgcLckVal.bLockSuccess == false)
+                        {
+                            MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             return ret;
                         }
                     }
@@ -624,9 +628,12 @@ namespace FgcManagerX
                 fgcFileListInfo.strToken = fgcInfo.strToken;
                 fgcFileListInfo.strFileType = "addresslist";
                 fgcFileListInfo.dtSyncTime = newSyncTime;
-                // The result of this upload is not checked, so the method returns 0 even if the
-                // server list was not updated.
-                FGCApiUpdateFileList(ref fgcFileListInfo);
+                // A failed final upload is returned to the caller.
+                ret = FGCApiUpdateFileList(ref fgcFileListInfo);
+                if (ret != 0)
+                {
+                    return ret;
+                }
 
                 // 一時保存フォルダが存在したら削除
                 if (System.IO.Directory.Exists(tempDir))
@@ -823,6 +830,11 @@ namespace FgcManagerX
                         {
                             return ret;
                         }
+                        if (fgcLockInfo.fgcLckVal.bLockSuccess == false)
+                        {
+                            MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            return ret;
+                        }
                     }
                     else
                     {
@@ -867,6 +879,10 @@ namespace FgcManagerX
                 //Cloudからdeleteを行う
                 //クラウドでレコードリストを変更して、
                 ret = SyncCloudAddressDelete(GetAddressRecordListName(oldAddressListReader, uerInstruct.strServerFileDelete[0], false), fgcInfo.strToken);
+                if (ret != 0)
+                {
+                    return ret;
+                }
 
                 // syncTimeを再取得して、ロック開始時間と比較する
                 DateTime newSyncTime = FGCApiGetTime();
