@@ -450,16 +450,24 @@ namespace FgcManagerX
                     listParameorDL.Add(para);
 
                     // Downloads are sent in batches of ASYNC_LIMIT, and the remainder is flushed
-                    // after the loop. The result of AsyncDownloadFile is not checked here.
+                    // after the loop. A failed batch ends the download.
                     if (listParameorDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        if (iRet != 0)
+                        {
+                            return iRet;
+                        }
                         listParameorDL.RemoveRange(0, listParameorDL.Count);
                     }
                 }
                 if (listParameorDL.Count > 0)
                 {
-                    AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    if (iRet != 0)
+                    {
+                        return iRet;
+                    }
                     listParameorDL.RemoveRange(0, listParameorDL.Count);
                 }
 
@@ -479,13 +487,21 @@ namespace FgcManagerX
 
                     if (listParameorDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        if (iRet != 0)
+                        {
+                            return iRet;
+                        }
                         listParameorDL.RemoveRange(0, listParameorDL.Count);
                     }
                 }
                 if (listParameorDL.Count > 0)
                 {
-                    AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    if (iRet != 0)
+                    {
+                        return iRet;
+                    }
                     listParameorDL.RemoveRange(0, listParameorDL.Count);
                 }
 

@@ -167,10 +167,10 @@ namespace FgcManagerX
 						fgcDownload.strFileType = fgcInfo.strFileType;
 						fgcDownload.strDirectory = fgcInfo.strDirectory;
 
-						// Any result above RESULTTYPE_SUCCESS stops the whole restore, but the
-						// value returned is nRes from the earlier list download, not the code from
-						// this call.
-						if (fgcV1.FGCApiDownloadAddressFile(fgcDownload) > (int)FgwCloudApiResultType.RESULTTYPE_SUCCESS)
+						// Any result above RESULTTYPE_SUCCESS stops the whole restore, and the
+						// value returned is the code from this call.
+						nRes = fgcV1.FGCApiDownloadAddressFile(fgcDownload);
+						if (nRes > (int)FgwCloudApiResultType.RESULTTYPE_SUCCESS)
 						{
 							return nRes;
 						}
@@ -259,11 +259,15 @@ namespace FgcManagerX
 							{
 								if (bOldConvert)
 								{
-									fgc26.AsyncDownloadFile( DownloadParamList.ToArray() , (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE );
+									nRes = fgc26.AsyncDownloadFile( DownloadParamList.ToArray() , (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE );
 								}
 								else
 								{
-									AsyncDownloadFile((DownloadParamList.ToArray()), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+									nRes = AsyncDownloadFile((DownloadParamList.ToArray()), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+								}
+								if( nRes != FgwCloudApiResultType.RESULTTYPE_SUCCESS )
+								{
+									return nRes;
 								}
 								
 								DownloadParamList.RemoveRange( 0 , DownloadParamList.Count );
@@ -276,11 +280,15 @@ namespace FgcManagerX
 					{
 						if (bOldConvert)
 						{
-							fgc26.AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+							nRes = fgc26.AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
 						}
 						else
 						{
-							AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+							nRes = AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+						}
+						if( nRes != FgwCloudApiResultType.RESULTTYPE_SUCCESS )
+						{
+							return nRes;
 						}
 
 						DownloadParamList.RemoveRange( 0 , DownloadParamList.Count );
@@ -740,11 +748,15 @@ namespace FgcManagerX
 				// 強制解除してリトライ
 				tmpFgcInfo.fgcLckVal.bForciblyUnLock = true;
 				FGCApiUnLockFile( ref tmpFgcInfo ,tmpFgcInfo.strFileType );
-				// The second lock result is checked only for API errors, not for bLockSuccess.
 				nRes = this.FGCApiLockFile( ref tmpFgcInfo ,tmpFgcInfo.strFileType );
 				if( nRes != FgwCloudApiResultType.RESULTTYPE_SUCCESS )
 				{
 					return nRes;
+				}
+				if( tmpFgcInfo.fgcLckVal.bLockSuccess == false )
+				{
+					System.Windows.Forms.MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。" ,"筆ぐるめクラウドツール",System.Windows.Forms.MessageBoxButtons.OK,System.Windows.Forms.MessageBoxIcon.Asterisk);
+					return 0;
 				}
 			}
 			else 
@@ -943,9 +955,11 @@ namespace FgcManagerX
 			
 			nAsyncDownloadErrorCount = 0;
 			// Waits at most one minute per file in the batch, e.g. 5 files give 300000 ms; past
-			// that the call goes on without the task finishing, and only errors counted in
-			// nAsyncDownloadErrorCount so far are reported.
-			this.AsyncDownloadFileRun( fgcInfo , nMode ).Wait(fgcInfo.Length * 60000);
+			// that the call returns an error without the task finishing.
+			if (!this.AsyncDownloadFileRun( fgcInfo , nMode ).Wait(fgcInfo.Length * 60000))
+			{
+				return (int)FGC_PROCESSRESULT.FGC_APP_ERROR;
+			}
 
 			if (nAsyncDownloadErrorCount > 0)
 			{
