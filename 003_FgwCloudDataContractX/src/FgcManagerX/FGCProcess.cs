@@ -257,10 +257,10 @@ namespace FgcManagerX
 
 			if (bClearTempDirectory == true)
 			{
-                // This deletes the whole FgwCloud temp folder, including folders created by other
-                // instances, and not only this instance's TEMPDIR. Call
+                // This deletes only this instance's TEMPDIR, leaving folders created by other
+                // instances in place. Call
                 // SetClearTempDirectory(false) to keep it.
-                String tempPath = System.IO.Path.GetTempPath() + "FgwCloud";
+                String tempPath = TEMPDIR.TrimEnd('\\');
                 if (System.IO.Directory.Exists(tempPath))
                 {
                     DeleteCache(tempPath, false);
