@@ -76,7 +76,7 @@ namespace FgwCloud
             //コントロールを使用不可に
             DownLoad.Enabled = false;
             // Disabled so a second click cannot call RunWorkerAsync while busy, which throws
-            // InvalidOperationException. Re-enabled only after a run that was not cancelled.
+            // InvalidOperationException. Re-enabled only after a run that was neither cancelled nor failed.
             checkLayout.Enabled = false;
             checkBackground.Enabled = false;
             checkIllustration.Enabled = false;
@@ -289,7 +289,12 @@ namespace FgwCloud
         public void DownloadMainProc_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             //処理終了
-            if (bOnCancel == false)
+            if (e.Error != null)
+            {
+                // ダイアログを表示
+                MessageBox.Show(this, "ダウンロード中にエラーが発生しました。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else if (bOnCancel == false)
             {
                 // ダイアログを表示
                 MessageBox.Show(this, "ダウンロードが完了しました。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.None);
@@ -301,8 +306,8 @@ namespace FgwCloud
                 checkIllustration.Enabled = true;
             }
 
-            // Reached both on completion and on cancel; the dialog always closes with Cancel,
-            // after the completion message when not cancelled.
+            // Reached on completion, on error and on cancel; the dialog always closes with Cancel,
+            // after the completion message only when neither cancelled nor failed.
             DialogResult = DialogResult.Cancel;
 
         }
