@@ -295,7 +295,7 @@ namespace FgwCloud
                         // This runs inside the constructor, before Run. API_EXEC_V1 is only set
                         // when the version string is exactly "1.0". Any other /V: value leaves the
                         // mode at API_NONE.
-                        fgcInfo.strBaseCmdLine.CopyTo(strCmds, 0);
+                        fgcInfo.strBaseCmdLine = (string[])strCmds.Clone();
                         break;
                 }
             }
