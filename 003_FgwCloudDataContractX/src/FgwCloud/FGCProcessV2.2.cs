@@ -289,7 +289,7 @@ namespace FgwCloud
                 byte[] infobuffer = ms.ToArray();
                 // The target path is built by joining strDirectory and strFileName with a
                 // backslash.
-                FileStream infofilestream = new FileStream(fgcInfo.strDirectory + "\\" + fgcInfo.strFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream infofilestream = new FileStream(fgcInfo.strDirectory + "\\" + fgcInfo.strFileName, FileMode.Create, FileAccess.ReadWrite);
                 infofilestream.Write(infobuffer, 0, infobuffer.Length);
                 infofilestream.Close();
 
