@@ -102,6 +102,7 @@ namespace FgwCloud.Tests
             string list = Cloud.Text(Fgw.Server.GetUserList("addr-init@example.jp", "addresslist", Cloud.AddressList));
             Assert.NotNull(list);
             Assert.DoesNotContain("0001-01-01", list);
+            Assert.True(File.Exists(FGCFgwDirectoryUtil.GetFgwSpecialFolder(FGCConst.FGC_SPECIALFOLDER_ADDRESS, 30) + "\\" + Cloud.AddressList));
         }
 
         [Fact]

@@ -403,9 +403,9 @@ namespace FgcManagerX
             }
             finally
             {
-                // Removes the temporary list on every exit path. The exception is the upload
-                // branch above, where strFilePath now points to the local list.
-                if (File.Exists(pInfoMy.strFilePath))
+                // Removes the temporary list on every exit path. The upload branch above points
+                // strFilePath at the local list, which stays.
+                if (pInfoMy.strDirectory == this.TEMPDIR && File.Exists(pInfoMy.strFilePath))
                 {
                     FGCFileIOUtil.Delete(pInfoMy.strFilePath);
                 }

@@ -592,7 +592,7 @@ namespace FgwCloud
             finally
             {
                 // テンポラリファイルリストを消す
-                if (File.Exists(fgcInfoTemp.strFilePath)) File.Delete(fgcInfoTemp.strFilePath);
+                if (fgcInfoTemp.strDirectory != FGCProductInfoUtilV2.FGWUSER_FILELIST && File.Exists(fgcInfoTemp.strFilePath)) File.Delete(fgcInfoTemp.strFilePath);
             }
         }
 
