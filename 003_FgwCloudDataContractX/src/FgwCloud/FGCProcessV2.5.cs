@@ -190,10 +190,11 @@ namespace FgwCloud
                     {
                         fLock.fgcLckVal.bForciblyUnLock = true; //強制アンロック
                         FGCApiUnLockFile(ref fLock, fLock.strFileType);   //強制アンロックを行う
-                        // The result of the second lock request is checked only for an error code.
-                        // bLockSuccess is not read again.
+                        // The result of the second lock request is checked for an error code and
+                        // for bLockSuccess.
                         nResult = FGCApiLockFile(ref fLock, fLock.strFileType);
                         if (nResult != 0) { return nResult; }
+                        if (!fLock.fgcLckVal.bLockSuccess) { return 0; }
                     }
                     else
                     {
@@ -408,8 +409,9 @@ namespace FgwCloud
                 fparam.strFileType = "addresslist";
                 fparam.dtSyncTime = endTime;
 
-                // The result of this upload is not checked, so the run still returns 0.
-                FGCApiUpdateFileList(ref fparam);
+                // A failed upload of the list ends the run with its result code.
+                nResult = FGCApiUpdateFileList(ref fparam);
+                if (nResult != 0) { return nResult; }
                 if (Directory.Exists(@strServerFilePathFgc))
                 {
                     foreach (string files in Directory.GetFiles(@strServerFilePathFgc))
@@ -567,6 +569,7 @@ namespace FgwCloud
                         FGCApiUnLockFile(ref fLock, fLock.strFileType);   //強制アンロックを行う
                         nResult = FGCApiLockFile(ref fLock, fLock.strFileType);
                         if (nResult != 0) { return nResult; }
+                        if (!fLock.fgcLckVal.bLockSuccess) { return 0; }
                     }
                     else
                     {
@@ -607,6 +610,7 @@ namespace FgwCloud
                 recordListLocal.ofcmAddressList.updateDate = dtRunTime.ToString("yyyy-MM-dd HH:mm:ss:fff");
                 //削除実行
                 nResult = SyncCloudAddressDelete(GetAddressRecordListName(recordListNew,mFgcDataFileVar.strServerFileDelete[0], false), fgcInfo.strToken);
+                if (nResult != 0) { return nResult; }
 
                 //最終更新日時確認、なければ作成日時に1Sを足して、最終日時の更新を明確に行う
                 var endTime = FGCApiGetTime();
