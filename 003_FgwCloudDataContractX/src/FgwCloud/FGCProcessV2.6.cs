@@ -408,8 +408,11 @@ namespace FgwCloud
 		{
 			nAsyncDownloadErrorCount = 0;
 			// Wait allows ten seconds per file; for example, 3 files get 30000 ms. On timeout,
-			// tasks still running are neither cancelled nor counted as errors.
-			AsyncDownloadFileRun(fgcInfo, nMode).Wait((fgcInfo.Length * 10) * 1000);
+			// tasks still running are not cancelled, but the call returns an error.
+			if (!AsyncDownloadFileRun(fgcInfo, nMode).Wait((fgcInfo.Length * 10) * 1000))
+			{
+				return FGCCLOUD_ERROR_CODE.Constant.API_CONNECT_ERROR;
+			}
 			if (nAsyncDownloadErrorCount > 0)
 			{
 				return FGCCLOUD_ERROR_CODE.Constant.API_CONNECT_ERROR;
@@ -537,9 +540,12 @@ namespace FgwCloud
 							}
 							break;
                         case 6:
-                            // The result of the store-file download is not checked, so failures
-                            // here never raise the error count.
-                            FGCApiDownloadStoreFile(ref fgcDownLoadFileInfo);
+                            // A failed store-file download raises the error count.
+                            if (FGCApiDownloadStoreFile(ref fgcDownLoadFileInfo) != 0)
+                            {
+                                nAsyncDownloadErrorCount++;
+                                return;
+                            }
                             break;
                         default:
                             break;
@@ -589,7 +595,11 @@ namespace FgwCloud
 						{
 						case 1:
 							//リストアップロード
-							FGCApiUpdateFileList(ref fgcUpLoadFileInfo);
+							if (FGCApiUpdateFileList(ref fgcUpLoadFileInfo) != 0)
+							{
+								nAsyncUploadErrorCount++;
+								return;
+							}
 							break;
 						case 2:
 							//本体
@@ -611,9 +621,13 @@ namespace FgwCloud
 								fgcUpLoadFileInfo.strFileName = Path.GetFileName(fgcUpLoadFileInfo.strFilePath);
 								fgcUpLoadFileInfo.strDirectory = Path.GetDirectoryName(fgcUpLoadFileInfo.strFilePath);
 							}
-							// Upload results for record and layout files are not checked, so only
-							// zip failures increment the error count.
-							FGCApiUploadBinaryFile(ref fgcUpLoadFileInfo);
+							// Upload failures for record and layout files, like zip failures,
+							// increment the error count.
+							if (FGCApiUploadBinaryFile(ref fgcUpLoadFileInfo) != 0)
+							{
+								nAsyncUploadErrorCount++;
+								return;
+							}
 							break;
 						case 3:
 							//レイアウト
@@ -632,7 +646,11 @@ namespace FgwCloud
 								fgcUpLoadFileInfo.strFileName = Path.GetFileName(fgcUpLoadFileInfo.strFilePath);
 								fgcUpLoadFileInfo.strDirectory = Path.GetDirectoryName(fgcUpLoadFileInfo.strFilePath);
 							}
-							FGCApiUploadBinaryFile(ref fgcUpLoadFileInfo);
+							if (FGCApiUploadBinaryFile(ref fgcUpLoadFileInfo) != 0)
+							{
+								nAsyncUploadErrorCount++;
+								return;
+							}
 							break;
 						default:
 							break;
