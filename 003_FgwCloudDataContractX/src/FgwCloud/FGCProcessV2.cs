@@ -96,8 +96,17 @@ namespace FgwCloud
         {
             if (Directory.Exists(TEMPDIR))
             {
-                DirectoryInfo dInfo = new DirectoryInfo(TEMPDIR);
-                dInfo.Delete(true);
+                try
+                {
+                    DirectoryInfo dInfo = new DirectoryInfo(TEMPDIR);
+                    dInfo.Delete(true);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
 
             System.Windows.Forms.Cursor.Current = oldCursor;
