@@ -162,7 +162,7 @@ namespace FgwCloud
             if(key != null)
             {
                 
-                retKeys = key.GetValueNames();
+                retKeys = key.GetSubKeyNames();
                 key.Close();
             }
             return retKeys;
