@@ -172,6 +172,16 @@ namespace FgwCloud
                 // "/t"の文字列の終わりのインデックスを取得(スペース)
                 // しかし、"/t"の次の文字列が"/t"の場合もあるので、確認する必要あり
                 spaceIndex = strArgs.IndexOf(' ', slashIndex);
+                // 引用符で囲まれた値はスペースを含むことがあるので、閉じ引用符の後のスペースを探す
+                int quoteIndex = strArgs.IndexOf('"', slashIndex);
+                if (quoteIndex >= 0 && (spaceIndex < 0 || quoteIndex < spaceIndex))
+                {
+                    int closeQuoteIndex = strArgs.IndexOf('"', quoteIndex + 1);
+                    if (closeQuoteIndex >= 0)
+                    {
+                        spaceIndex = strArgs.IndexOf(' ', closeQuoteIndex);
+                    }
+                }
                 if (slashIndex >= 0 && spaceIndex < 0)
                 {
                     spaceIndex = strArgs.Length;
