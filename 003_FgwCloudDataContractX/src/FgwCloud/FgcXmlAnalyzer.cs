@@ -889,7 +889,7 @@ namespace FgwCloud
                                                 //（終了した時点で完全に更新終了したものとして扱うので）
                                                 nInterruptionMode = IsInterruptionMode(nInterruptionMode);
 
-                                                switch (nConflictMode) //更新の中断状態によって処理を切り分け
+                                                switch (nInterruptionMode) //更新の中断状態によって処理を切り分け
                                                 {
                                                     case CONFLICTMODE_LOCAL:
                                                         fgInst.strLocalFileUpload.Add(item.fileName);
@@ -966,8 +966,8 @@ namespace FgwCloud
                             isExist = true;
 
                             //デフォルトから更新されていない場合(変更が無ければ削除処理)
-                            var defaultUpdate = DateTime.ParseExact(fgdefault.updateDate, "yyyy-MM-dd HH:mm:ss:fff", null);
-                            // The baseline's updateDate is compared with the local
+                            var defaultUpdate = DateTime.ParseExact(fgdefault.serverSyncStartDate, "yyyy-MM-dd HH:mm:ss:fff", null);
+                            // The baseline's serverSyncStartDate is compared with the local
                             // serverSyncStartDate here. Every other branch compares sync start
                             // times.
                             if (defaultUpdate == lcSyncStart)
@@ -2018,6 +2018,7 @@ namespace FgwCloud
             if (!bExists)
                 return false;
             
+            nGroupType = GROUPTYPE_DOWNLOADCONTENTS;
             fgResult.strFileListName = fgWkGroup.fileListName;
             fgResult.strGroupPath = fgWkGroup.path;
             fgResult.nGroupType = nGroupType;
