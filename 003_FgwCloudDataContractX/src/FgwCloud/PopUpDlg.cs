@@ -66,6 +66,11 @@ namespace FgwCloud
        
         async void InitializeAsync(string strURL)
         {
+            if (webView21.CoreWebView2 != null)
+            {
+                webView21.CoreWebView2.Navigate(strURL);
+                return;
+            }
             CoreWebView2Environment webView2Environment = 
                 await CoreWebView2Environment.CreateAsync(null, Path.GetTempPath());
 
