@@ -33,6 +33,7 @@ namespace FgwCloudDataContractX
         /// - 0 / 他ユーザーによるロックの解除しません(ロックされたファイルの解除はロックチェック以外失敗します)
         /// - 1 / 他ユーザーによるロックを強制的に解除します
         /// </summary>
+        [DataMemberAttribute()]
         public int forcibly { get; set; }
 
     }
