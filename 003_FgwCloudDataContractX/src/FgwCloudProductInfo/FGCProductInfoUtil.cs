@@ -259,11 +259,10 @@ namespace FgwCloudProductInfo
         public static readonly string FGC_PRODUCT_EDITION_EXT = FGCRegistryUtil.GetRegValueString("Setup", "EditionName", PRODUCT_VERSION_FGW, true, "");
         /// <summary>
         /// This runs during type initialisation and needs the two fields above it, which must stay
-        /// declared earlier. If the executable cannot be found, GetVersionInfo throws. The whole
-        /// class then fails with TypeInitializationException, including unrelated settings such as
-        /// SERVERADDRESS.
+        /// declared earlier. If the executable cannot be found, this field is null, so unrelated
+        /// settings such as SERVERADDRESS stay usable.
         /// </summary>
-        public static readonly System.Diagnostics.FileVersionInfo FGC_EXE_FILE_VERSION_INFO = System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(FGC_INSTALL_LOCATION, FGC_EXE_FILENAME));
+        public static readonly System.Diagnostics.FileVersionInfo FGC_EXE_FILE_VERSION_INFO = File.Exists(Path.Combine(FGC_INSTALL_LOCATION, FGC_EXE_FILENAME)) ? System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(FGC_INSTALL_LOCATION, FGC_EXE_FILENAME)) : null;
 
         // バージョン取得レジストリの値を区切る文字列
         public static readonly string FGC_VALUE_SEPARATOR = ".";
