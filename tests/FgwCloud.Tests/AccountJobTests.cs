@@ -111,6 +111,8 @@ namespace FgwCloud.Tests
             Run("/SUPPORTTOOL");
             ReceivedRequest package = Fgw.Server.Configurations.Skip(before).Single();
             Assert.Contains("VerificationPackage", package.JsonText);
+            System.Version os = Environment.OSVersion.Version;
+            Assert.Contains("\"#Text\":\"" + os.Major + "." + os.Minor + "\"", package.JsonText);
         }
     }
 }

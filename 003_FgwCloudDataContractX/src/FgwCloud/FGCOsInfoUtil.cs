@@ -8,9 +8,9 @@ namespace FgwCloud
 	public static class FGCOsInfoUtil
 	{
 		/// <summary>
-		/// True when the given version is the running Windows version or greater. The parts are
+		/// True when the running Windows version is the given version or greater. The parts are
 		/// compared from the major version down; a part of -1, and every part after it, is left
-		/// out of the comparison. FgcSupportTool raises each part from 0 until this holds, which
+		/// out of the comparison. FgcSupportTool raises each part from 0 while this holds, which
 		/// finds the running version part by part.
 		/// </summary>
 		public static bool IsWindowsVersionOrGreater(int nMajor, int nMinor, int nServicePackMajor, int nServicePackMinor)
@@ -27,7 +27,7 @@ namespace FgwCloud
 				}
 				if (arrGiven[i] != arrOs[i])
 				{
-					return arrGiven[i] > arrOs[i];
+					return arrOs[i] > arrGiven[i];
 				}
 			}
 			return true;

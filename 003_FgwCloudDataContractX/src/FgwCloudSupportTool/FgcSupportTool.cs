@@ -165,8 +165,8 @@ namespace FgwCloudSupportTool
         /// </summary>
         private static bool CreateConfigurationItem_OsInfo(ref List<FGCConfigurationItem> items)
         {
-            // Each search stops at the first value the version check accepts, so this bound is
-            // only a guard against a check that never succeeds.
+            // Each search stops at the first value the version check rejects, so this bound is
+            // only a guard against a check that never fails.
             int check_loop_count = int.MaxValue;
             int iMajorversion = 0;
             int iMinorversion = 0;
@@ -183,26 +183,26 @@ namespace FgwCloudSupportTool
                 // OSバージョン取得
                 for (int item = 0; item < check_loop_count; item++)
                 {
-                    // Each part is searched in turn with the lower parts fixed, so every loop
-                    // finds the lowest value that passes given the parts already found.
-                    if (FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, -1, -1, -1)) break;
+                    // Each part is searched in turn with the parts before it fixed, so every loop
+                    // finds the highest value that passes given the parts already found.
+                    if (!FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion + 1, -1, -1, -1)) break;
                     iMajorversion++;
                 }
                 for (int item = 0; item < check_loop_count; item++)
                 {
-                    if (FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion, -1, -1)) break;
+                    if (!FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion + 1, -1, -1)) break;
                     iMinorversion++;
                 }
 
                 // OSサービスパック取得
                 for (int item = 0; item < check_loop_count; item++)
                 {
-                    if (FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion, iServicePackMajor, -1)) break;
+                    if (!FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion, iServicePackMajor + 1, -1)) break;
                     iServicePackMajor++;
                 }
                 for (int item = 0; item < check_loop_count; item++)
                 {
-                    if (FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion, iServicePackMajor, iServicePackMinor)) break;
+                    if (!FGCOsInfoUtil.IsWindowsVersionOrGreater(iMajorversion, iMinorversion, iServicePackMajor, iServicePackMinor + 1)) break;
                     iServicePackMinor++;
                 }
 
