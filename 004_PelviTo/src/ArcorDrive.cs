@@ -314,7 +314,12 @@ namespace PelviTo
             this.BtnCancel.Enabled = false;
             this.PrBar.Enabled = false;
             // A null result means DoWork has already shown its error and set _result.
-            if (e.Result == null)
+            if (e.Error != null)
+            {
+                SDLib.ErrorMessage(e.Error.Message);
+                _result = SDLib.ERROR_GETFGWFILES;
+            }
+            if (e.Error != null || e.Result == null)
             {
                 LblText.Text = "";
                 Close();
@@ -533,7 +538,8 @@ namespace PelviTo
             //キャンセルボタン禁止に
             BtnCancel.Enabled = false;
             this.PrBar.Enabled = false;
-            int[] result = (int[])e.Result;
+            if (e.Error != null) SDLib.ErrorMessage(e.Error.Message);
+            int[] result = (e.Error != null) ? new int[] { 0, 0 } : (int[])e.Result;
             int dlcount = result[0];
             int actfileDownloaded = result[1];
             // The dialog closes with SUCCESS only when nothing was cancelled and at least one file
