@@ -26,14 +26,12 @@ namespace PelviTo
                 source = source.Substring(startPos + 1);
             }
 
-            // Clear empties the dictionary returned by the previous call, so a caller must copy
-            // what it keeps before Parse runs again.
-            Parameters.Clear();
-            // Values are URL-decoded, keys are not. A pair without "=" throws, a repeated key
-            // makes ToDictionary throw, and "a=b=c" yields "b".
-            Parameters = source.Split('&')
+            // Each call builds and returns its own dictionary. Values are URL-decoded, keys are
+            // not. A pair without "=" gets an empty value, a repeated key makes ToDictionary
+            // throw, and "a=b=c" yields "b".
+            Parameters = source.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)
                    .Select(e => e.Split('='))
-                   .Select(e => new { Key = e[0], Value = HttpUtility.UrlDecode(e[1]) })
+                   .Select(e => new { Key = e[0], Value = e.Length > 1 ? HttpUtility.UrlDecode(e[1]) : string.Empty })
                    .ToDictionary(e => e.Key, e => e.Value);
 
             return Parameters;
