@@ -47,7 +47,7 @@ namespace PelviTo
     public class SDData_File: SDData_Base
     {
         [DataMember(Name = "size")]
-        public int size { get; set; }
+        public long size { get; set; }
         [DataMember(Name = "comments_count")]
         public int comments_count { get; set; }
         [DataMember(Name = "comments_enabled")]

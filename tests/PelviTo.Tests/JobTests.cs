@@ -71,6 +71,24 @@ namespace PelviTo.Tests
         }
 
         [Fact]
+        public void Restore_ListsAFileOverTwoGigabytes()
+        {
+            using (CloudDrive drive = new CloudDrive().Use())
+            {
+                string input = drive.Dir("in"), output = drive.Dir("out");
+                File.WriteAllBytes(Path.Combine(input, "a.zip"), Zip(3));
+                Assert.Equal(0, Screen.Main(null, "/U", Path.Combine(input, "a.zip"), "/Z"));
+                // Sparse, as in ErrorPathTests: the listing gives a size over int.MaxValue.
+                using (FileStream fs = File.Create(Path.Combine(drive.Folder, "big.zip")))
+                    fs.SetLength(3L << 30);
+
+                string[] listed = null;
+                Assert.Equal(0, Screen.Main(Restore("a.zip", l => listed = l), "/D", output));
+                Assert.Equal(new[] { "a.zip", "big.zip" }, listed.OrderBy(n => n));
+            }
+        }
+
+        [Fact]
         public void Restore_WritesBothUploadsBack()
         {
             using (CloudDrive drive = new CloudDrive().Use())
