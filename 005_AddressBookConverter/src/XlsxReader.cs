@@ -88,10 +88,12 @@ namespace AddressBookConverter
             var text = (cellValue == null) ? cell.InnerText : cellValue.Text;
             if ((cell.DataType != null) && (cell.DataType.Value == CellValues.SharedString))
             {
-                text = workbookPart.SharedStringTablePart.SharedStringTable
+                text = string.Concat(workbookPart.SharedStringTablePart.SharedStringTable
                     .Elements<SharedStringItem>()
                     .ElementAt(Convert.ToInt32(cell.CellValue.Text))
-                    .FirstOrDefault().InnerText;
+                    .Descendants<Text>()
+                    .Where(t => !(t.Parent is PhoneticRun))
+                    .Select(t => t.Text));
             }
 
             // Values are trimmed, so leading or trailing spaces in cells are lost.

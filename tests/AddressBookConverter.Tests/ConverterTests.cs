@@ -174,5 +174,22 @@ namespace AddressBookConverter.Tests
             Assert.Equal("太郎花子", reader.AddressList[0].data["名"]);
             Assert.Equal("", reader.AddressList[0].data["備考"]);
         }
+
+        [Fact]
+        public void Reader_JoinsRichTextRunsWithoutTheReading()
+        {
+            var xlsx = Book.Write(Book.TempDir(), new[] { "x" }, new[] { "y" });
+            using (var doc = SpreadsheetDocument.Open(xlsx, true))
+            {
+                var item = doc.WorkbookPart.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().First();
+                item.RemoveAllChildren();
+                item.Append(new Run(new Text("山田")), new Run(new RunProperties(new Bold()), new Text("太郎")),
+                    new PhoneticRun(new Text("ヤマダタロウ")) { BaseTextStartIndex = 0, EndingBaseIndex = 4 });
+            }
+            var reader = new XlsxReader();
+            reader.Load(xlsx);
+
+            Assert.Equal(new[] { "山田太郎" }, reader.HeaderList);
+        }
     }
 }
