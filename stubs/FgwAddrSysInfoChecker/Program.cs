@@ -1,5 +1,5 @@
 // Stand-in for the suite's FgwAddrSysInfoChecker.exe, which FgwCloud.exe starts from its own
-// folder before each converter run (FgcManagerX/FGCProcess.5.cs F2JExportFile; FGCProcess.6.cs
+// folder before each converter run (FgcManagerX/FGCProcess.GroupsAndConversion.cs F2JExportFile; FGCProcess.ConversionAndContentsSync.cs
 // J2FUpdateFile, F2JExportAddressInfo, F2JExportRecordUpdateDate) to learn whether an address
 // book has a password. Written from those callers only; the book is the plain text format
 // described in FgwCloudConverter/FgaBook.cs.

@@ -1,5 +1,5 @@
 // Stand-in for the suite's FgwCloudConverter.exe, which FgwCloud.exe starts from its own folder
-// (FgcManagerX/FGCProcess.5.cs F2JExportFile, J2FCreateFile; FGCProcess.6.cs J2FUpdateFile,
+// (FgcManagerX/FGCProcess.GroupsAndConversion.cs F2JExportFile, J2FCreateFile; FGCProcess.ConversionAndContentsSync.cs J2FUpdateFile,
 // F2JExportAddressInfo, F2JExportRecordUpdateDate). Written from those callers only; the book it
 // reads and writes is the plain text format described in FgaBook.cs.
 //

@@ -1,7 +1,7 @@
 namespace FgwCloud
 {
 	/// <summary>
-	/// Return codes of the FGCMode*/FGCApi* methods in FGCProcess.3.cs; they become the exit code.
+	/// Return codes of the FGCMode*/FGCApi* methods in FGCProcess.AccountApiAndCache.cs; they become the exit code.
 	/// </summary>
 	public enum FGCProcessingReturnCode
 	{
@@ -19,7 +19,7 @@ namespace FgwCloud
 	}
 
 	/// <summary>
-	/// Results of the cloud address jobs in FGCProcess.8.cs.
+	/// Results of the cloud address jobs in FGCProcess.CloudAddressBooks.cs.
 	/// </summary>
 	public enum FGCResultCode
 	{
@@ -28,7 +28,7 @@ namespace FgwCloud
 	}
 
 	/// <summary>
-	/// Results of the restore and layout jobs in FGCProcess.9.cs.
+	/// Results of the restore and layout jobs in FGCProcess.Restore.cs.
 	/// </summary>
 	public enum FGC_PROCESSRESULT
 	{
@@ -112,7 +112,7 @@ namespace FgwCloud
 	}
 
 	/// <summary>
-	/// Names of the store and contents download jobs (FGCProcess.4.cs imports them with
+	/// Names of the store and contents download jobs (FGCProcess.Modes.cs imports them with
 	/// using static).
 	/// </summary>
 	public static class FGCStoreUtil

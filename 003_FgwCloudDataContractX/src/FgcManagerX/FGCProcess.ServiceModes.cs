@@ -11,7 +11,7 @@ using FgwCloudSupportTool;
 namespace FgcManagerX
 {
     /// <summary>
-    /// Modes and checks that FGCManager and FGCProcess.4.cs call: the maintenance subscription
+    /// Modes and checks that FGCManager and FGCProcess.Modes.cs call: the maintenance subscription
     /// check, the registration status, the API version gate and the old cloud address move (taken
     /// over from the older FGCProcessV2), and the bulk contents download, support tool, update
     /// check and notice check.
