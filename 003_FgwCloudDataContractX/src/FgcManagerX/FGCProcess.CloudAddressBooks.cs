@@ -371,7 +371,7 @@ namespace FgcManagerX
                     {
                         // A lock held by someone else is reported to the user, but the method
                         // still returns 0.
-                        MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);       //#953対応
+                        MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         ret = 0;
                         return ret;
                     }
@@ -572,16 +572,16 @@ namespace FgcManagerX
 
                 //Cloudと同期を行う
                 ret = SyncCloudRecord(mixedAddressListReader, addrListData.fileName,
-                                        fgcInfo.strToken, wizGroupInfo.strGroupPath, tempDir, syncTime, bInsertFlg);        //#953対応
+                                        fgcInfo.strToken, wizGroupInfo.strGroupPath, tempDir, syncTime, bInsertFlg);
                 // If the sync fails, the merged list is still written locally, so the local state
                 // reflects what was merged. The lock is released in the finally block.
-                if (ret != 0)                                                                                               //#953対応
-                {                                                                                                           //#953対応
+                if (ret != 0)
+                {
                     //ローカルのファイルリストをMixedで上書きする
                     FGCFileIOUtil.Delete(strLocalFileListPath);
                     mixedAddressListReader.writeFile(strLocalFileListPath);
                     FGCFileIOUtil.Delete(fgcFileListInfo.strFilePath);
-                    return ret;                                                                                                 //#953対応
+                    return ret;
                 }
 
                 //住所録の再アップロード日付を更新
@@ -838,7 +838,7 @@ namespace FgcManagerX
                     }
                     else
                     {
-                        MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);       //#953対応
+                        MessageBox.Show("ファイルがロックされています。\r\nしばらく待ってから再度実行してください。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         ret = 0;
                         return ret;
                     }
