@@ -19,7 +19,7 @@ namespace PelviTo {
         /// failed; -5 upload session or upload failed; -6 rename failed; 99 sign-in gave no
         /// session.
         /// </summary>
-        private int _result = 1;
+        private int _result = SDLib.CANCEL_FORM;
         public int Result { get { return _result; } } 
         LiveConnectSession _session = null;
 
@@ -227,7 +227,7 @@ namespace PelviTo {
             LblText.Text = "";
             _session = SDLib.SignIn();
             if( _session == null ) {
-                _result = 99;
+                _result = SDLib.CANCEL_SIGNIN;
                 Close();
             }
         }
@@ -273,7 +273,7 @@ namespace PelviTo {
 
             if( rs.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
 
@@ -284,7 +284,7 @@ namespace PelviTo {
                 string strMessage = "OneDriveフォルダーが見つかりません。"
                                          + "一度OneDriveデスクトップアプリやWebブラウザからOneDriveにログインしてください。";
                 SDLib.ErrorMessage( strMessage );
-                _result = -2;
+                _result = SDLib.ERROR_GETSKYDRIVEFOLDERS;
                 return null;
             }
             
@@ -292,13 +292,13 @@ namespace PelviTo {
             if( rs.ErrorMessage != "" ) {
                 string strMessage = string.Format( "OneDriveへのアクセスに失敗しました。\n{0}", rs.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -2;
+                _result = SDLib.ERROR_GETSKYDRIVEFOLDERS;
                 return null;
             }
 
             if( rs.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( "OneDriveへのアクセスに失敗しました。" );
-                _result = -2;
+                _result = SDLib.ERROR_GETSKYDRIVEFOLDERS;
                 return null;
             }
 
@@ -333,20 +333,20 @@ namespace PelviTo {
 
             if( us.RequestStatus.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
 
             if( us.RequestStatus.ErrorMessage != "" ) {
                 string strMessage = string.Format( "「筆ぐるめバックアップ」フォルダーの作成に失敗しました。\n{0}", us.RequestStatus.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -3;
+                _result = SDLib.ERROR_MAKEFGWFOLDER;
                 return null;                    
             }
             
             if( us.RequestStatus.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( "「筆ぐるめバックアップ」フォルダーの作成に失敗しました。" );
-                _result = -3;
+                _result = SDLib.ERROR_MAKEFGWFOLDER;
                 return null;
             }
 
@@ -382,20 +382,20 @@ namespace PelviTo {
 
             if( us.RequestStatus.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
             
             if( us.RequestStatus.ErrorMessage != "" ) {
                 string strMessage = string.Format( "{0}の設定変更に失敗しました。\n{1}", objName, us.RequestStatus.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -6;
+                _result = SDLib.ERROR_RENAMEUPLOADEDFILE;
                 return null;                    
             }
 
             if( us.RequestStatus.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( string.Format( "{0}の設定変更に失敗しました。", objName ) );
-                _result = -6;
+                _result = SDLib.ERROR_RENAMEUPLOADEDFILE;
                 return null;
             }
 
@@ -427,26 +427,26 @@ namespace PelviTo {
 
             if( rs.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
             
             if( rs.ErrorMessage != "" ) {
                 string strMessage = string.Format( "「筆ぐるめバックアップ」フォルダーの展開に失敗しました。\n{0}", rs.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -4;
+                _result = SDLib.ERROR_GETFGWFILES;
                 return null;                    
             }
 
             if( rs.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( "「筆ぐるめバックアップ」フォルダーの展開に失敗しました。" );
-                _result = -4;
+                _result = SDLib.ERROR_GETFGWFILES;
                 return null;
             }
 
             if( rs.JsonResult.JsonObj == null )
                 {
-                    _result = -4;
+                    _result = SDLib.ERROR_GETFGWFILES;
                     return null;
                 }
 
@@ -480,26 +480,26 @@ namespace PelviTo {
 
             if( us.RequestStatus.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
             
             if( us.RequestStatus.ErrorMessage != "" ) {
                 string strMessage = string.Format( "アップロードURLの取得に失敗しました。\n{0}", us.RequestStatus.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;                    
             }
 
             if( us.RequestStatus.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( "アップロードURLの取得に失敗しました。" );
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;
             }
 
             if( us.RequestStatus.JsonResult.JsonObj == null )
             {
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;
             }
 
@@ -535,27 +535,27 @@ namespace PelviTo {
 
             if( us.RequestStatus.Cancel ) {
                 SDLib.InfoMessage( "処理がキャンセルされました。" );
-                _result = 1;
+                _result = SDLib.CANCEL_FORM;
                 return null;
             }
             
             if( us.RequestStatus.ErrorMessage != "" ) {
                 string strMessage = string.Format( "ファイルのアップロードに失敗しました。\n{0}", us.RequestStatus.ErrorMessage );
                 SDLib.ErrorMessage( strMessage );
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;                    
             }
 
              
             if( us.RequestStatus.JsonResult.JsonObj == null ) {
                 SDLib.ErrorMessage( "ファイルのアップロードに失敗しました。" );
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;
             }
 
             if( us.RequestStatus.JsonResult.JsonObj == null )
             {
-                _result = -5;
+                _result = SDLib.ERROR_UPLOADFGWFILE;
                 return null;
             }
 
@@ -628,9 +628,9 @@ namespace PelviTo {
                 // In text mode the limit applies to the Base64 length, 4 chars per 3 bytes:
                 // 47,185,920 bytes give exactly 62,914,560 chars, so the raw file may be at most
                 // 45 MiB here against 60 MiB in the other mode.
-                if( strB64.Length > 62914560 ) {            //60*1024*1024
+                if( strB64.Length > SDLib.MAX_BASE64_SIZE ) {
                     SDLib.InfoMessage( "一度に送信するファイルサイズが大きいです。ファイルを減らすなどして対応して下さい。" );
-                    _result = -1;
+                    _result = SDLib.ERROR_BASE64SIZEMAX;
                     return;
                 }
                 // Only the upload name changes: "backup.zip" becomes "backup.txt", and the folder
@@ -638,9 +638,9 @@ namespace PelviTo {
                 strUploadFile = Path.GetFileNameWithoutExtension( _uploadFile ) + ".txt";
             }
             else {
-                if( iLen > 62914560 ) {            //60*1024*1024
+                if( iLen > SDLib.MAX_BASE64_SIZE ) {
                     SDLib.InfoMessage( "一度に送信するファイルサイズが大きいです。ファイルを減らすなどして対応して下さい。" );
-                    _result = -1;
+                    _result = SDLib.ERROR_BASE64SIZEMAX;
                     return;
                 }
                 // The full path is kept here; later calls take Path.GetFileName of it.
@@ -709,7 +709,7 @@ namespace PelviTo {
             if( sdUpload == null )
                 return;
             // The only place 0 is set.
-            _result = 0;
+            _result = SDLib.SUCCESS;
             e.Result = true;
             SDLib.InfoMessage( "ファイルのアップロードが完了しました。" );
         }
