@@ -335,11 +335,10 @@ namespace PelviTo
                 for (int i=0;i< FgwFiles.value.Count;i++)
                 {
                     SDData_File fileData = FgwFiles.value[i];
-                    object tag = (object)fileData;
                     ListViewItem lvi = new ListViewItem(fileData.name);
                     // The Tag keeps the SDData_File, so the restore handler can read its size and
                     // downloadUrl.
-                    lvi.Tag = tag;
+                    lvi.Tag = fileData;
                     FileList.Items.Add(lvi);
                     // lastModifiedDateTime is parsed and shown in local time as yyyy-MM-dd
                     // HH:mm:ss.
@@ -350,40 +349,40 @@ namespace PelviTo
 
         private void BtnRestore_Click(object sender, EventArgs e)
         {
-            ArrayList checkedFiles = new ArrayList();
+            ArrayList selectedFiles = new ArrayList();
 
             foreach (ListViewItem item in FileList.SelectedItems)
             {
-                checkedFiles.Add(item.Tag);
+                selectedFiles.Add(item.Tag);
             }
 
             // 未選択なら中断
-            if (checkedFiles.Count <= 0)
+            if (selectedFiles.Count <= 0)
                 return;
 
             //ファイルサイズチェック
             ArrayList listDL_Files = new ArrayList();
             listDL_Files.Clear();
-            for (int i = 0; i < checkedFiles.Count; i++)
+            for (int i = 0; i < selectedFiles.Count; i++)
             {
-                SDData_File dlUri = (SDData_File)checkedFiles[i];
+                SDData_File dlFile = (SDData_File)selectedFiles[i];
                 // The limit is 62914560 bytes, which is 60 × 1024 × 1024. Each oversized file
                 // shows its own message and is dropped, and the rest still download.
-                if (dlUri.size > SDLib.MAX_BASE64_SIZE)
+                if (dlFile.size > SDLib.MAX_BASE64_SIZE)
                 {
                     SDLib.ErrorMessage(SDLib.CAUTION_MESSAGE_DL_FILESIZE);
                     continue;
                 }
-                listDL_Files.Add(dlUri);
+                listDL_Files.Add(dlFile);
             }
-            // checkedFiles is refilled with only the files that passed the size check.
-            checkedFiles.Clear();
+            // selectedFiles is refilled with only the files that passed the size check.
+            selectedFiles.Clear();
             for (int i = 0; i < listDL_Files.Count; i++)
             {
-                checkedFiles.Add(listDL_Files[i]);
+                selectedFiles.Add(listDL_Files[i]);
             }
             // When every selected file was too large, no confirmation is shown and nothing starts.
-            if (checkedFiles.Count == 0)
+            if (selectedFiles.Count == 0)
             {
                 return;
             }
@@ -403,7 +402,7 @@ namespace PelviTo
             PrBar.Enabled = true;
 
             // The filtered list is the worker argument, read back as e.Argument.
-            DLFgwFileWorker.RunWorkerAsync(checkedFiles);
+            DLFgwFileWorker.RunWorkerAsync(selectedFiles);
 
         }
 
@@ -420,11 +419,11 @@ namespace PelviTo
 
             //ファイルダウンロード
             // let's just download this, and copy it to downloads directory
-            ArrayList dlFilenames = (ArrayList)e.Argument;
+            ArrayList dlFiles = (ArrayList)e.Argument;
             int fileDownloaded = 0;
-            for (int i = 0; i < dlFilenames.Count; i++)
+            for (int i = 0; i < dlFiles.Count; i++)
             {
-                SDData_File dlFile = (SDData_File)dlFilenames[i];
+                SDData_File dlFile = (SDData_File)dlFiles[i];
                 string accessPath = dlFile.downloadUrl;
                 string fileName = dlFile.name; // uploadするファイルはzipだけ
                 // The file is always saved with a .zip extension, so "a.txt" becomes "a.zip" and
@@ -506,7 +505,7 @@ namespace PelviTo
             }
             // Holds {files requested, files written}; it is read by
             // DLFgwFileWorker_RunWorkerCompleted.
-            int[] result = { dlFilenames.Count, fileDownloaded };
+            int[] result = { dlFiles.Count, fileDownloaded };
             e.Result = result;
         }
 
@@ -964,43 +963,37 @@ namespace PelviTo
         public static object serealizeJsonFile(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDData_File));
-            SDData_File ret = (SDData_File)serializer.ReadObject((Stream)ms);
-            return ret;
+            return serializer.ReadObject(ms);
         }
 
         public static object serealizeJsonFiles(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDFiles));
-            SDFiles fes = (SDFiles)serializer.ReadObject(ms);
-            return fes;
+            return serializer.ReadObject(ms);
         }
 
         public static object serealizeJsonFolders(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDFolders));
-            SDFolders ret = (SDFolders)serializer.ReadObject(ms);
-            return ret;
+            return serializer.ReadObject(ms);
         }
 
         public static object serealizeJsonFolder(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDData_Base));
-            SDData_Base ret = (SDData_Base)serializer.ReadObject(ms);
-            return ret;
+            return serializer.ReadObject(ms);
         }
 
         public static object serealizeJsonUpload(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDUpload));
-            SDUpload ret = (SDUpload)serializer.ReadObject(ms);
-            return ret;
+            return serializer.ReadObject(ms);
 
         }
         public static object serealizeJsonUrl(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDResponseURL));
-            SDResponseURL ret = (SDResponseURL)serializer.ReadObject(ms);
-            return ret;
+            return serializer.ReadObject(ms);
         }
     }
 
