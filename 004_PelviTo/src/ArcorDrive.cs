@@ -99,7 +99,7 @@ namespace PelviTo
                 MemoryStream ms = new MemoryStream(e.Result);
                 // The request's JsonKind decides the result type. Kind 99 keeps the raw bytes, and
                 // the other kinds are JSON decoding.
-                SDLib.serealizeJsonData(ms, rs.JsonResult);
+                SDLib.deserializeJsonData(ms, rs.JsonResult);
                 rs.Event.Set();
             }
         }
@@ -921,32 +921,32 @@ namespace PelviTo
         }
 
         /// <summary>
-        /// MemoryStreamのデータをシリアライズし、指定のオブジェクトに保存
+        /// MemoryStreamのデータをデシリアライズし、指定のオブジェクトに保存
         /// </summary>
-        /// <param name="ms">シリアライズ対象メモリストリーム</param>
+        /// <param name="ms">デシリアライズ対象メモリストリーム</param>
         /// <param name="jr">オブジェクト格納先JsonResult</param>
-        public static void serealizeJsonData(MemoryStream ms, JsonResult jr)
+        public static void deserializeJsonData(MemoryStream ms, JsonResult jr)
         {
             // Kinds: 0 SDFolders, 1 SDFiles, 2 SDUpload, 3 SDData_Base, 4 SDData_File, 5
             // SDResponseURL, 99 raw bytes. Any other kind leaves JsonObj as it was, and the
             // callers treat a null JsonObj as a failure.
             if (jr.JsonKind == 0)
-                jr.JsonObj = serealizeJsonFolders(ms);
+                jr.JsonObj = deserializeJsonFolders(ms);
 
             else if (jr.JsonKind == 1)
-                jr.JsonObj = serealizeJsonFiles(ms);
+                jr.JsonObj = deserializeJsonFiles(ms);
 
             else if (jr.JsonKind == 2)
-                jr.JsonObj = serealizeJsonUpload(ms);
+                jr.JsonObj = deserializeJsonUpload(ms);
 
             else if (jr.JsonKind == 3)
-                jr.JsonObj = serealizeJsonFolder(ms);
+                jr.JsonObj = deserializeJsonFolder(ms);
 
             else if (jr.JsonKind == 4)
-                jr.JsonObj = serealizeJsonFile(ms);
+                jr.JsonObj = deserializeJsonFile(ms);
 
             else if (jr.JsonKind == 5)
-                jr.JsonObj = serealizeJsonUrl(ms);
+                jr.JsonObj = deserializeJsonUrl(ms);
 
             else if (jr.JsonKind == 99)
                 jr.JsonObj = ms.ToArray();
@@ -959,38 +959,38 @@ namespace PelviTo
         /// MemoryStreamのデータをSDData_Fileオブジェクトに変換
         /// </summary>
         /// <param name="ms">データストリーム</param>
-        /// <returns>シリアライズされたSDData_File</returns>
-        public static object serealizeJsonFile(MemoryStream ms)
+        /// <returns>デシリアライズされたSDData_File</returns>
+        public static object deserializeJsonFile(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDData_File));
             return serializer.ReadObject(ms);
         }
 
-        public static object serealizeJsonFiles(MemoryStream ms)
+        public static object deserializeJsonFiles(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDFiles));
             return serializer.ReadObject(ms);
         }
 
-        public static object serealizeJsonFolders(MemoryStream ms)
+        public static object deserializeJsonFolders(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDFolders));
             return serializer.ReadObject(ms);
         }
 
-        public static object serealizeJsonFolder(MemoryStream ms)
+        public static object deserializeJsonFolder(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDData_Base));
             return serializer.ReadObject(ms);
         }
 
-        public static object serealizeJsonUpload(MemoryStream ms)
+        public static object deserializeJsonUpload(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDUpload));
             return serializer.ReadObject(ms);
 
         }
-        public static object serealizeJsonUrl(MemoryStream ms)
+        public static object deserializeJsonUrl(MemoryStream ms)
         {
             DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(SDResponseURL));
             return serializer.ReadObject(ms);

@@ -120,7 +120,7 @@ namespace PelviTo {
                 MemoryStream ms = new MemoryStream( e.Result );
                 // The parsed object lands in JsonResult.JsonObj; callers treat a null JsonObj as
                 // failure.
-                SDLib.serealizeJsonData( ms, sdrs.JsonResult );
+                SDLib.deserializeJsonData( ms, sdrs.JsonResult );
                 sdrs.Event.Set();
             }
         }
@@ -148,7 +148,7 @@ namespace PelviTo {
                     // The text reply is turned back into UTF-8 bytes so the same JSON parser as
                     // the byte paths can be used.
                     MemoryStream ms = new MemoryStream( Encoding.UTF8.GetBytes( e.Result ) );
-                    SDLib.serealizeJsonData( ms, sdrs.JsonResult );
+                    SDLib.deserializeJsonData( ms, sdrs.JsonResult );
                     sdrs.Event.Set();
                 }
         }
@@ -203,7 +203,7 @@ namespace PelviTo {
                     sdrs.Percent = PrBar.Maximum;
                     
                     MemoryStream ms = new MemoryStream( e.Result );
-                    SDLib.serealizeJsonData( ms, sdrs.JsonResult );
+                    SDLib.deserializeJsonData( ms, sdrs.JsonResult );
 
                     sdrs.Event.Set();
                 }
