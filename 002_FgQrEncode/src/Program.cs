@@ -28,10 +28,10 @@ namespace FgQrEncode {
 					QrEncoder.QRCodeForegroundColor = System.Drawing.Color.FromArgb(Int32.Parse(rgb[0]), Int32.Parse(rgb[1]), Int32.Parse(rgb[2]));
 				}
 			}
-			Image img = QrEncoder.Encode(args[1], System.Text.Encoding.UTF8);
+			Bitmap img = QrEncoder.Encode(args[1], System.Text.Encoding.UTF8);
 			if(Environment.OSVersion.Platform != PlatformID.Win32NT) {
 				// No GDI metafile recording off Windows: the same picture goes in as one bitmap record.
-				EmfWriter.EmfFile.Write(args[0], (Bitmap)img, 4 * scale, 96f);
+				EmfWriter.EmfFile.Write(args[0], img, 4 * scale, 96f);
 				img.Dispose();
 				return 0;
 			}
@@ -46,7 +46,7 @@ namespace FgQrEncode {
 					// 132-pixel white square.
 					metafileGraphics.FillRectangle(Brushes.White, new Rectangle(0, 0, img.Width + 8 * scale, img.Height + 8 * scale));
 					IntPtr memoryDc = CreateCompatibleDC(imgDc);
-					IntPtr imgBitmap = SelectObject(memoryDc, ((Bitmap)img).GetHbitmap());
+					IntPtr previousBitmap = SelectObject(memoryDc, img.GetHbitmap());
 					IntPtr metafileDc = metafileGraphics.GetHdc();
 					// The code is copied in offset by 4 modules (16 pixels), centring it inside
 					// the white border.
@@ -54,7 +54,7 @@ namespace FgQrEncode {
 					metafileGraphics.ReleaseHdc(metafileDc);
 					// The previously selected bitmap is put back before the DC is deleted, as GDI
 					// requires.
-					SelectObject(memoryDc, imgBitmap);
+					SelectObject(memoryDc, previousBitmap);
 					DeleteDC(memoryDc);
 				}
 			}
