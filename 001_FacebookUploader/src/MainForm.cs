@@ -202,7 +202,7 @@ namespace FacebookUploader
                 if (privacyItem.GetType() == typeof(PrivacyMenuItem))
                 {
                     privacy = new ExpandoObject();
-                    privacy.value = ((PrivacyMenuItem)privacySettingComboBox.SelectedItem).PrivacySetting.ToString();
+                    privacy.value = ((PrivacyMenuItem)privacyItem).PrivacySetting.ToString();
                 }
                 else if (privacyItem.GetType() == typeof(FriendListMenuItem))
                 {
@@ -266,10 +266,10 @@ namespace FacebookUploader
                     try
                     {
                         dynamic result = e.GetResultData();
-                        dynamic uploadParam = new ExpandoObject();
-                        uploadParam.fields = "link";
+                        dynamic linkQuery = new ExpandoObject();
+                        linkQuery.fields = "link";
                         // URLを取得
-                        var photoResponse = FacebookClient.Get(string.Format("/v2.9/{0}", result.id), uploadParam);
+                        var photoResponse = FacebookClient.Get(string.Format("/v2.9/{0}", result.id), linkQuery);
                         // The post returns only the photo id, so a second request reads the photo's
                         // link field by that id.
                         ImageLinkUrl = new Uri(photoResponse.link);
@@ -394,13 +394,13 @@ namespace FacebookUploader
         /// <summary>
         /// コントロール設定
         /// </summary>
-        /// <param name="bInit">有効にする場合は true</param>
-        private void SetControls(bool bInit)
+        /// <param name="bEnabled">有効にする場合は true</param>
+        private void SetControls(bool bEnabled)
         {
-            this.uploadButton.Enabled = bInit;
-            this.commentTextBox.Enabled = bInit;
-            this.privacySettingComboBox.Enabled = bInit;
-            this.browserDisplayCheckBox.Enabled = bInit;
+            this.uploadButton.Enabled = bEnabled;
+            this.commentTextBox.Enabled = bEnabled;
+            this.privacySettingComboBox.Enabled = bEnabled;
+            this.browserDisplayCheckBox.Enabled = bEnabled;
         }
 
         /// <summary>
