@@ -176,7 +176,6 @@ namespace FgcManagerX
                     (int)FGCCommonProductInfo.FGCSpecialFolder.FGC_SPECIALFOLDER_APPDATA_FGW, pdtContainer.PRODUCT_VERSION_FGW, true)
                     + "\\" + strWizFileListName;
                 tempWizAddrFilePath = wizGroupInfo.strGroupPath + "\\" + fgcInfo.strFileName;
-                //Bug953対応
                 bLocalFileListExists = System.IO.File.Exists(strLocalFileListPath);
                 fgcFileListInfo.strDirectory = TEMPDIR;
                 fgcFileListInfo.strFileName = strWizFileListName;
@@ -211,7 +210,7 @@ namespace FgcManagerX
                         File.SetAttributes(strLocalFileListPath, FileAttributes.Normal);
                         FGCFileIOUtil.Delete(strLocalFileListPath);
                     }
-                    // Bug593対応でソートした後のファイルを残すため Move を止める
+                    // ソートした後のファイルを残すため Move を止める
                     FGCFileIOUtil.Copy(fgcFileListInfo.strFilePath, strLocalFileListPath, false);
                 }
                 else
@@ -237,7 +236,7 @@ namespace FgcManagerX
                 }
                 else
                 {
-                    tmpFileReader.readFile(strLocalFileListPath); //Bug955
+                    tmpFileReader.readFile(strLocalFileListPath);
                 }
                 // The update may proceed only once the list's updateDate is strictly earlier than
                 // the server time. Each pass polls the time up to FGC_COMMON_GET_TIME_RETRY_COUNT
@@ -442,7 +441,7 @@ namespace FgcManagerX
                     return ret;
                 }
 
-                //20160514新規の場合は、レコードリストをクラウド、ローカルに作成する
+                //新規の場合は、レコードリストをクラウド、ローカルに作成する
                 if (bInsertFlg)
                 {
                     // A new book needs its own record list on the cloud and locally before the
