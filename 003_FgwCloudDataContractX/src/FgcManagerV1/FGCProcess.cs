@@ -204,7 +204,7 @@ namespace FgcManagerV1
             try
             {
                 DataContractJsonSerializer desirializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGGetTime));
-                FGCResponseDataFGGetTime reqData = new FGCResponseDataFGGetTime();
+                FGCResponseDataFGGetTime resData = new FGCResponseDataFGGetTime();
 
                 // 通信HTTP-Get
                 string strReitem = FGCHttpUtil.httpGet("FGGetTime", "", false);
@@ -214,14 +214,14 @@ namespace FgcManagerV1
                 }
 
                 MemoryStream rdataStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strReitem));
-                reqData = (FGCResponseDataFGGetTime)desirializer.ReadObject(rdataStream);
-                if (reqData.Status > 0)
+                resData = (FGCResponseDataFGGetTime)desirializer.ReadObject(rdataStream);
+                if (resData.Status > 0)
                 {
                     rdataStream.Dispose();
-                    MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return reqData.Status;
+                    MessageBox.Show(resData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return resData.Status;
                 }
-                DateTime dtServerTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(reqData.day + " " + reqData.Time), FGCTimeZoneUtil.GetJapanTimeZone());
+                DateTime dtServerTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(resData.day + " " + resData.Time), FGCTimeZoneUtil.GetJapanTimeZone());
                 DateTime dtClientTime = TimeZoneInfo.ConvertTimeToUtc(DateTime.Now);
                 TimeSpan diff1 = dtClientTime - dtServerTime;
                 TimeSpan diff2 = dtServerTime - dtClientTime;
@@ -264,7 +264,7 @@ namespace FgcManagerV1
             try
             {
                 DataContractJsonSerializer desirializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGDownloadFileList));
-                FGCResponseDataFGDownloadFileList reqData = new FGCResponseDataFGDownloadFileList();
+                FGCResponseDataFGDownloadFileList resData = new FGCResponseDataFGDownloadFileList();
 
                 // 送信データ：クエリストリング
                 string strQuery = "Token=" + fgcInfo.strToken + "&ListType=" + strListType;
@@ -277,16 +277,16 @@ namespace FgcManagerV1
                 }
 
                 MemoryStream rdataStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strReitem));
-                reqData = (FGCResponseDataFGDownloadFileList)desirializer.ReadObject(rdataStream);
-                if (reqData.Status > 0)
+                resData = (FGCResponseDataFGDownloadFileList)desirializer.ReadObject(rdataStream);
+                if (resData.Status > 0)
                 {
                     rdataStream.Dispose();
-                    MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return reqData.Status;
+                    MessageBox.Show(resData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return resData.Status;
                 }
 
                 // Base64デコードしてファイル生成
-                byte[] decodeByte = Convert.FromBase64String(reqData.FileList);
+                byte[] decodeByte = Convert.FromBase64String(resData.FileList);
 
                 FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
@@ -309,7 +309,7 @@ namespace FgcManagerV1
                 bool bDataConvert = false;
 
                 DataContractJsonSerializer desirializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGDownloadFile));
-                FGCResponseDataFGDownloadFile reqData = new FGCResponseDataFGDownloadFile();
+                FGCResponseDataFGDownloadFile resData = new FGCResponseDataFGDownloadFile();
 
                 // 送信データ：クエリストリング
                 string strQuery = "Token=" + fgcInfo.strToken + "&FileType=" + strFileType + "&FileName=" + fgcInfo.strFileName;
@@ -322,16 +322,16 @@ namespace FgcManagerV1
                 }
 
                 MemoryStream rdataStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strReitem));
-                reqData = (FGCResponseDataFGDownloadFile)desirializer.ReadObject(rdataStream);
-                if (reqData.Status > 0)
+                resData = (FGCResponseDataFGDownloadFile)desirializer.ReadObject(rdataStream);
+                if (resData.Status > 0)
                 {
                     rdataStream.Dispose();
-                    MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return reqData.Status;
+                    MessageBox.Show(resData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return resData.Status;
                 }
 
                 // Base64デコードしてファイル生成
-                byte[] decodeByte = Convert.FromBase64String(reqData.FileData);
+                byte[] decodeByte = Convert.FromBase64String(resData.FileData);
 
                 FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
@@ -352,7 +352,7 @@ namespace FgcManagerV1
             try
             {
                 DataContractJsonSerializer desirializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGDownloadStoreFile));
-                FGCResponseDataFGDownloadStoreFile reqData = new FGCResponseDataFGDownloadStoreFile();
+                FGCResponseDataFGDownloadStoreFile resData = new FGCResponseDataFGDownloadStoreFile();
 
                 // 送信データ：クエリストリング
                 string strQuery = "FileType=" + strFileType + "&FileName=" + fgcInfo.strFileName;
@@ -365,16 +365,16 @@ namespace FgcManagerV1
                 }
 
                 MemoryStream rdataStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strReitem));
-                reqData = (FGCResponseDataFGDownloadStoreFile)desirializer.ReadObject(rdataStream);
-                if (reqData.Status > 0)
+                resData = (FGCResponseDataFGDownloadStoreFile)desirializer.ReadObject(rdataStream);
+                if (resData.Status > 0)
                 {
                     rdataStream.Dispose();
-                    MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return reqData.Status;
+                    MessageBox.Show(resData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return resData.Status;
                 }
 
                 // Base64デコードしてファイル生成
-                byte[] decodeByte = Convert.FromBase64String(reqData.FileData);
+                byte[] decodeByte = Convert.FromBase64String(resData.FileData);
 
                 FileStream hOpen = new System.IO.FileStream(GetPathInDirectory(fgcInfo.strDirectory, fgcInfo.strFileName), FileMode.Create, FileAccess.ReadWrite);
                 hOpen.Write(decodeByte, 0, decodeByte.Length);
@@ -640,7 +640,7 @@ namespace FgcManagerV1
 
             // 送信データ：クエリストリング
             DataContractJsonSerializer desirializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGGetZipPasswordFromToken));
-            FGCResponseDataFGGetZipPasswordFromToken reqData = new FGCResponseDataFGGetZipPasswordFromToken();
+            FGCResponseDataFGGetZipPasswordFromToken resData = new FGCResponseDataFGGetZipPasswordFromToken();
 
             string strQuery = "FileType"
                             + "=" + strType + "&"
@@ -655,15 +655,15 @@ namespace FgcManagerV1
             }
 
             MemoryStream rdataStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(strRes));
-            reqData = (FGCResponseDataFGGetZipPasswordFromToken)desirializer.ReadObject(rdataStream);
-            if (reqData.Status > 0)
+            resData = (FGCResponseDataFGGetZipPasswordFromToken)desirializer.ReadObject(rdataStream);
+            if (resData.Status > 0)
             {
                 rdataStream.Dispose();
-                MessageBox.Show(reqData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(resData.Message, "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return null;
             }
 
-            string s = reqData.Password;
+            string s = resData.Password;
 
             rdataStream.Dispose();
 

@@ -432,7 +432,7 @@ namespace FgcManagerX
                 {
                     return 0;
                 }
-                List<FgwCloud.FGCParamInfo> listParameorDL = new List<FgwCloud.FGCParamInfo>();
+                List<FgwCloud.FGCParamInfo> listParamForDL = new List<FgwCloud.FGCParamInfo>();
                 foreach (string strFile in instruct.strServerFileDownload)
                 {
                     // File names come from the server, so any name that would resolve outside the
@@ -447,28 +447,28 @@ namespace FgcManagerX
                     para.strDirectory = strTempDirectory;
                     para.strFileName = strFile;
                     para.strFilePath = strTempDirectory + @"\" + strFile;
-                    listParameorDL.Add(para);
+                    listParamForDL.Add(para);
 
                     // Downloads are sent in batches of ASYNC_LIMIT, and the remainder is flushed
                     // after the loop. A failed batch ends the download.
-                    if (listParameorDL.Count == pdtContainer.ASYNC_LIMIT)
+                    if (listParamForDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
                         if (iRet != 0)
                         {
                             return iRet;
                         }
-                        listParameorDL.RemoveRange(0, listParameorDL.Count);
+                        listParamForDL.RemoveRange(0, listParamForDL.Count);
                     }
                 }
-                if (listParameorDL.Count > 0)
+                if (listParamForDL.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
                     if (iRet != 0)
                     {
                         return iRet;
                     }
-                    listParameorDL.RemoveRange(0, listParameorDL.Count);
+                    listParamForDL.RemoveRange(0, listParamForDL.Count);
                 }
 
                 foreach (string strFile in instruct.strServerFileNewDownload)
@@ -483,26 +483,26 @@ namespace FgcManagerX
                     para.strDirectory = strTempDirectory;
                     para.strFileName = strFile;
                     para.strFilePath = strTempDirectory + @"\" + strFile;
-                    listParameorDL.Add(para);
+                    listParamForDL.Add(para);
 
-                    if (listParameorDL.Count == pdtContainer.ASYNC_LIMIT)
+                    if (listParamForDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
                         if (iRet != 0)
                         {
                             return iRet;
                         }
-                        listParameorDL.RemoveRange(0, listParameorDL.Count);
+                        listParamForDL.RemoveRange(0, listParamForDL.Count);
                     }
                 }
-                if (listParameorDL.Count > 0)
+                if (listParamForDL.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(listParameorDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
                     if (iRet != 0)
                     {
                         return iRet;
                     }
-                    listParameorDL.RemoveRange(0, listParameorDL.Count);
+                    listParamForDL.RemoveRange(0, listParamForDL.Count);
                 }
 
                 Boolean bResult = false;

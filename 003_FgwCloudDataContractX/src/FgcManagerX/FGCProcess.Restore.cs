@@ -29,8 +29,8 @@ namespace FgcManagerX
 			FgcManagerV1.FGCProcess fgcV1 = new FgcManagerV1.FGCProcess(false, false);
 
 			// 一時フォルダを後でクリアさせない
-			var fgc26 = new FGCProcess(false, 25);
-			fgc26.SetClearTempDirectory(false);
+			var fgc25 = new FGCProcess(false, 25);
+			fgc25.SetClearTempDirectory(false);
 
 			try
 			{
@@ -44,7 +44,7 @@ namespace FgcManagerX
 				sCloudDir = fgcInfo.strDirectory; //クラウドフォルダ
 				if (bOldConvert)
 				{
-					nRes = fgc26.FGCApiDownloadFileList( ref fgcAddressFileList ); 
+					nRes = fgc25.FGCApiDownloadFileList( ref fgcAddressFileList ); 
 				}
 				else
 				{
@@ -212,7 +212,7 @@ namespace FgcManagerX
 					paramGetAddressFileList.strFilePath  = TEMPDIR + cLocalFileName;
 					if (bOldConvert)
 					{
-						nRes = fgc26.FGCApiDownloadFileList(ref paramGetAddressFileList);
+						nRes = fgc25.FGCApiDownloadFileList(ref paramGetAddressFileList);
 					}
 					else
 					{
@@ -259,7 +259,7 @@ namespace FgcManagerX
 							{
 								if (bOldConvert)
 								{
-									nRes = fgc26.AsyncDownloadFile( DownloadParamList.ToArray() , (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE );
+									nRes = fgc25.AsyncDownloadFile( DownloadParamList.ToArray() , (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE );
 								}
 								else
 								{
@@ -280,7 +280,7 @@ namespace FgcManagerX
 					{
 						if (bOldConvert)
 						{
-							nRes = fgc26.AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
+							nRes = fgc25.AsyncDownloadFile(DownloadParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_ADDRESSRESTORE);
 						}
 						else
 						{
@@ -321,7 +321,7 @@ namespace FgcManagerX
 						// copies it out without overwriting; the current-version path writes
 						// straight to the chosen local path.
 						CorrectAddressInfo( System.IO.Path.Combine(strTempPath , Path.GetFileNameWithoutExtension(fileName) + pdtContainer.FGCLOUD_RECORDFILE_EXT_LOCAL), xmlRecordListReader );
-						fgc26.J2FCreateFile( strTempPath , Path.Combine(strTempPath , fileName) );
+						fgc25.J2FCreateFile( strTempPath , Path.Combine(strTempPath , fileName) );
 						//住所録ファイルをコピーする
 						FGCFileIOUtil.Copy( System.IO.Path.Combine(strTempPath , fileName) , cLocalAddressFilePath , false );
 					}
@@ -408,8 +408,8 @@ namespace FgcManagerX
 
 			try
 			{
-				var fgc26 = new FGCProcess(this.bDebug, 25);
-				fgc26.SetClearTempDirectory(false);
+				var fgc25 = new FGCProcess(this.bDebug, 25);
+				fgc25.SetClearTempDirectory(false);
 				
 				// 'レイアウト一覧を取得する'
 				FGCParamInfo fgcLLayoutFileList = new FGCParamInfo();
@@ -422,7 +422,7 @@ namespace FgcManagerX
 
 				if (bOldConvert)
 				{
-					nRes = fgc26.FGCApiDownloadFileList( ref fgcLLayoutFileList );
+					nRes = fgc25.FGCApiDownloadFileList( ref fgcLLayoutFileList );
 				}
 				else
 				{
@@ -469,7 +469,7 @@ namespace FgcManagerX
 					{
 						if (bOldConvert)
 						{
-							fgc26.AsyncDownloadFile(layoutDlParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_LAYOUTRESTORE);
+							fgc25.AsyncDownloadFile(layoutDlParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_LAYOUTRESTORE);
 						}
 						else
 						{
@@ -484,7 +484,7 @@ namespace FgcManagerX
 				{
 					if (bOldConvert)
 					{
-						fgc26.AsyncDownloadFile(layoutDlParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_LAYOUTRESTORE);
+						fgc25.AsyncDownloadFile(layoutDlParamList.ToArray(), (int)FGC_ASYNCDOWNLOADMODE.FGC_ASYNCMODE_LAYOUTRESTORE);
 					}
 					else
 					{
@@ -583,12 +583,12 @@ namespace FgcManagerX
 				this.GetGroupInfo( "%USER_CLOUDLAYOUTS%", fgcInfo , ref cGroupInfo );
 				strLayoutFileList = cGroupInfo.strFileListName;
 				
-				String bAppLayoutListFile = FGCFgwDirectoryUtil.GetFgwSpecialFolder( 14 , pdtContainer.PRODUCT_VERSION_FGW ,true )+"\\"+strLayoutFileList; 
-				String bLayoutRootFolder  = FGCFgwDirectoryUtil.GetFgwSpecialFolderFromEnvironmentInPath(cGroupInfo.strGroupPath,pdtContainer.PRODUCT_VERSION_FGW);
+				String strAppLayoutListFile = FGCFgwDirectoryUtil.GetFgwSpecialFolder( 14 , pdtContainer.PRODUCT_VERSION_FGW ,true )+"\\"+strLayoutFileList; 
+				String strLayoutRootFolder  = FGCFgwDirectoryUtil.GetFgwSpecialFolderFromEnvironmentInPath(cGroupInfo.strGroupPath,pdtContainer.PRODUCT_VERSION_FGW);
 
 				//ローカルにレイアウト一覧が存在しているか
 				var localLayoutGroupExists = true;
-				if (System.IO.File.Exists(bAppLayoutListFile))
+				if (System.IO.File.Exists(strAppLayoutListFile))
 				{
 					localLayoutGroupExists = true;
 				}
@@ -606,7 +606,7 @@ namespace FgcManagerX
 				if (localLayoutGroupExists)
 				{
 					var xmlGroupLyoutListReader = new FGCXmlLayoutListReader();
-					xmlGroupLyoutListReader.readFile(bAppLayoutListFile);
+					xmlGroupLyoutListReader.readFile(strAppLayoutListFile);
 					
 
 					// The local list's update time becomes the sync time of the download request;
@@ -620,12 +620,12 @@ namespace FgcManagerX
 				//レイアウト一覧のロード
 
 				//ローカルにレイアウトグループが無ければクラウドレイアウトグループを反映する
-				if (System.IO.File.Exists(fgcLayoutFileList.strFilePath) && !localLayoutGroupExists) FGCFileIOUtil.Copy(fgcLayoutFileList.strFilePath, bAppLayoutListFile, false);
+				if (System.IO.File.Exists(fgcLayoutFileList.strFilePath) && !localLayoutGroupExists) FGCFileIOUtil.Copy(fgcLayoutFileList.strFilePath, strAppLayoutListFile, false);
 
 				// クラウド内レイアウト一覧のオブジェクトを生成
 				var xmlLayoutListCloudReader = new FGCXmlLayoutListReader();
 				// クラウド内レイアウト一覧をロード
-				xmlLayoutListCloudReader.readFile( bAppLayoutListFile );
+				xmlLayoutListCloudReader.readFile( strAppLayoutListFile );
 
 				// ダウンロードした最新クラウドレイアウトリスト
 				DateTime dtServerSynchTime = FGCApiGetTime();
@@ -648,7 +648,7 @@ namespace FgcManagerX
 				}
 				else
 				{
-					xmlLayoutListCurrentCloudReader.readFile(bAppLayoutListFile);
+					xmlLayoutListCurrentCloudReader.readFile(strAppLayoutListFile);
 				}
 
 				// The update is written only once the list's updateDate is strictly earlier than
@@ -710,12 +710,12 @@ namespace FgcManagerX
 								xmlLayoutListCloudReader.ofcmLayoutList.updateDate = dtServerSynchTime.ToString("yyyy-MM-dd HH:mm:ss:fff");
 							}
 							
-							xmlLayoutListCloudReader.writeFile(bAppLayoutListFile);
+							xmlLayoutListCloudReader.writeFile(strAppLayoutListFile);
 
 							FGCParamInfo fgcUplaodLayoutListFileParam = new FGCParamInfo();
 							fgcUplaodLayoutListFileParam.strDirectory = FGCFgwDirectoryUtil.GetFgwSpecialFolder(14 , pdtContainer.PRODUCT_VERSION_FGW ,true );
 							fgcUplaodLayoutListFileParam.strFileName = strLayoutFileList;
-							fgcUplaodLayoutListFileParam.strFilePath = bAppLayoutListFile;
+							fgcUplaodLayoutListFileParam.strFilePath = strAppLayoutListFile;
 							fgcUplaodLayoutListFileParam.strToken = fgcInfo.strToken;
 							fgcUplaodLayoutListFileParam.strFileType = "layoutlist";
 							fgcUplaodLayoutListFileParam.dtSyncTime = dtServerSynchTime;
@@ -810,7 +810,7 @@ namespace FgcManagerX
 									{
 										FGCFileIOUtil.Delete(saveFileDialog1.FileName);
 									}
-									FGCFileIOUtil.Copy(bLayoutRootFolder + "\\" + fgcInfo.strFileName, saveFileDialog1.FileName, false);
+									FGCFileIOUtil.Copy(strLayoutRootFolder + "\\" + fgcInfo.strFileName, saveFileDialog1.FileName, false);
 								}
 							}
 							return (int)FGC_PROCESSRESULT.FGC_UPLOADLIMIT_EXCEEDED;
@@ -830,7 +830,7 @@ namespace FgcManagerX
 				FgcXmlAnalyzer.UpdateLayoutFileList( fgcAddlayout, ref xmlLayoutListCloudReader, updateProcessEndFlag);
 
 				Boolean bUploadFlag = true;
-				nRes = this.SyncCloudLayoutGroup(fgcLayoutFileList, strLayoutFileList, bLayoutRootFolder, bAppLayoutListFile,  ref fgcInfo, ref xmlLayoutListCloudReader, ref bUploadFlag,bNoDownload);
+				nRes = this.SyncCloudLayoutGroup(fgcLayoutFileList, strLayoutFileList, strLayoutRootFolder, strAppLayoutListFile,  ref fgcInfo, ref xmlLayoutListCloudReader, ref bUploadFlag,bNoDownload);
 				if( nRes != 0 ){ return nRes; }
 
 				// サーバー時刻取得
@@ -869,12 +869,12 @@ namespace FgcManagerX
 				
 				// The old list is deleted before the merged list is written, so an exception in
 				// writeFile leaves no local list file.
-				if (System.IO.File.Exists(bAppLayoutListFile))
+				if (System.IO.File.Exists(strAppLayoutListFile))
 				{
-					FGCFileIOUtil.Delete(bAppLayoutListFile);
+					FGCFileIOUtil.Delete(strAppLayoutListFile);
 				}
 
-				xmlLayoutListCloudReader.writeFile( bAppLayoutListFile );
+				xmlLayoutListCloudReader.writeFile( strAppLayoutListFile );
 				
 				//ダウンロードしたファイルを削除する
 				FGCFileIOUtil.Delete( fgcLayoutFileList.strFilePath );
@@ -892,9 +892,9 @@ namespace FgcManagerX
 
 				if( bUploadFlag)
 				{
-					fgcLayoutFileList.strDirectory = System.IO.Path.GetDirectoryName( bAppLayoutListFile );
-					fgcLayoutFileList.strFileName = System.IO.Path.GetFileName( bAppLayoutListFile );
-					fgcLayoutFileList.strFilePath = bAppLayoutListFile;
+					fgcLayoutFileList.strDirectory = System.IO.Path.GetDirectoryName( strAppLayoutListFile );
+					fgcLayoutFileList.strFileName = System.IO.Path.GetFileName( strAppLayoutListFile );
+					fgcLayoutFileList.strFilePath = strAppLayoutListFile;
 					fgcLayoutFileList.strToken = fgcInfo.strToken;
 					fgcLayoutFileList.strFileType = "layoutlist";
 					fgcLayoutFileList.dtSyncTime = svrLayoutGroupTime;

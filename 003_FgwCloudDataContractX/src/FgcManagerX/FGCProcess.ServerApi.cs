@@ -315,22 +315,22 @@ namespace FgcManagerX
             {
                 DataContractJsonSerializer reqSerializer = new DataContractJsonSerializer(typeof(FGCRequestDataFGUnLockFile));
                 DataContractJsonSerializer resSerializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGUnLockFile));
-                FGCRequestDataFGUnLockFile reqLockFile = new FGCRequestDataFGUnLockFile();
-                FGCResponseDataFGUnLockFile resLockFile = new FGCResponseDataFGUnLockFile();
+                FGCRequestDataFGUnLockFile reqUnLockFile = new FGCRequestDataFGUnLockFile();
+                FGCResponseDataFGUnLockFile resUnLockFile = new FGCResponseDataFGUnLockFile();
 
                 HttpStatusCode nHttpStatu = 0;
                 String strMessage = "";
                 Encoding enc = System.Text.Encoding.GetEncoding("UTF-8");
 
-                reqLockFile.token = fgcInfo.strToken;
-                reqLockFile.filetype = strFileType;
-                reqLockFile.filename = fgcInfo.strFileName;
+                reqUnLockFile.token = fgcInfo.strToken;
+                reqUnLockFile.filetype = strFileType;
+                reqUnLockFile.filename = fgcInfo.strFileName;
                 // forcibly is set only when a forced unlock is requested; otherwise it keeps the
                 // default value of the request object.
-                if (fgcInfo.fgcLckVal.bForciblyUnLock) reqLockFile.forcibly = 1;
+                if (fgcInfo.fgcLckVal.bForciblyUnLock) reqUnLockFile.forcibly = 1;
 
                 MemoryStream msRequest = new MemoryStream();
-                reqSerializer.WriteObject(msRequest, reqLockFile);
+                reqSerializer.WriteObject(msRequest, reqUnLockFile);
                 msRequest.Position = 0;
 
                 StreamReader strmReader = new StreamReader(msRequest);
@@ -346,14 +346,14 @@ namespace FgcManagerX
                     return 102;
                 }
 
-                resLockFile = (FGCResponseDataFGUnLockFile)resSerializer.ReadObject(ms);
+                resUnLockFile = (FGCResponseDataFGUnLockFile)resSerializer.ReadObject(ms);
 
                 if (!FGCHttpUtil.IsRequestOK(nHttpStatu))
                 {
-                    if (resLockFile.message.Length > 0) strMessage = resLockFile.message;
+                    if (resUnLockFile.message.Length > 0) strMessage = resUnLockFile.message;
                     ms.Dispose();
                     lstResMessages.Add(strMessage);
-                    if (resLockFile.status == 1 || resLockFile.status == 2 || resLockFile.status == 3)
+                    if (resUnLockFile.status == 1 || resUnLockFile.status == 2 || resUnLockFile.status == 3)
                     {
                         return 2;
                     }
@@ -820,14 +820,14 @@ namespace FgcManagerX
             {
                 DataContractJsonSerializer reqSerializer = new DataContractJsonSerializer(typeof(FGCRequestDataFGFileRegistration));
                 DataContractJsonSerializer resSerializer = new DataContractJsonSerializer(typeof(FGCResponseDataFGFileRegistration));
-                FGCRequestDataFGFileRegistration reqDeleteFile = new FGCRequestDataFGFileRegistration();
-                FGCResponseDataFGFileRegistration resDeleteFile = new FGCResponseDataFGFileRegistration();
+                FGCRequestDataFGFileRegistration reqFileRegistration = new FGCRequestDataFGFileRegistration();
+                FGCResponseDataFGFileRegistration resFileRegistration = new FGCResponseDataFGFileRegistration();
 
                 HttpStatusCode nHttpStatu = 0;
                 String strMessage = "";
 
-                reqDeleteFile.email = fgcInfo.strEmail;
-                reqDeleteFile.userIdentifer = fgcInfo.strUserIdentifer;
+                reqFileRegistration.email = fgcInfo.strEmail;
+                reqFileRegistration.userIdentifer = fgcInfo.strUserIdentifer;
                 // The network print API version comes from the registry and defaults to "1.0". It
                 // is also copied into fgcInfo so that httpRequest can read it through the
                 // parameter object passed below.
@@ -835,7 +835,7 @@ namespace FgcManagerX
                 fgcInfo.strRequestVersion = strRequestVersion;
 
                 MemoryStream msRequest = new MemoryStream();
-                reqSerializer.WriteObject(msRequest, reqDeleteFile);
+                reqSerializer.WriteObject(msRequest, reqFileRegistration);
                 msRequest.Position = 0;
                 StreamReader strmReader = new StreamReader(msRequest);
 
@@ -855,20 +855,20 @@ namespace FgcManagerX
                     return 102;
                 }
 
-                resDeleteFile = (FGCResponseDataFGFileRegistration)resSerializer.ReadObject(ms);
+                resFileRegistration = (FGCResponseDataFGFileRegistration)resSerializer.ReadObject(ms);
 
                 // Success requires both an OK HTTP status and status 0 in the body. No status
                 // value maps to result 2 here.
-                if (!FGCHttpUtil.IsRequestOK(nHttpStatu) || resDeleteFile.status != 0)
+                if (!FGCHttpUtil.IsRequestOK(nHttpStatu) || resFileRegistration.status != 0)
                 {
-                    if (resDeleteFile.message.Length > 0) strMessage = resDeleteFile.message;
+                    if (resFileRegistration.message.Length > 0) strMessage = resFileRegistration.message;
                     ms.Dispose();
                     lstResMessages.Add(strMessage);
                     return 102;
                 }
 
                 // On success the response stream is not disposed before leaving the try block.
-                accessUrl = resDeleteFile.access_url;
+                accessUrl = resFileRegistration.access_url;
             }
             catch (System.Exception e)
             {

@@ -46,7 +46,7 @@ namespace FgcManagerX
 			infoDownLoadRecord.strFileName = strRecordListName;
 			infoDownLoadRecord.fgcLckVal.dtLockReqTime = dtStart;
 
-			bool bForcibly = false;
+			bool bLocked = false;
 			try
 			{
 				ret = FGCApiLockFile(ref infoDownLoadRecord, infoDownLoadRecord.strFileType);
@@ -81,7 +81,7 @@ namespace FgcManagerX
 						return FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS;
 					}
 				}
-				bForcibly = true;
+				bLocked = true;
 				FgwCloud.FGCParamInfo infoDownload = new FgwCloud.FGCParamInfo();
 				infoDownload.strDirectory = TEMPDIR;
 				infoDownload.strToken = strToken;
@@ -308,7 +308,7 @@ namespace FgcManagerX
 
 				// ロックを解除してからリストファイルを更新する
 				FGCApiUnLockFile(ref infoDownLoadRecord, infoDownLoadRecord.strFileType);
-				bForcibly = false;
+				bLocked = false;
 
 				FgwCloud.FGCParamInfo infoUpdateList = new FgwCloud.FGCParamInfo();
 				infoUpdateList.strDirectory = FgwCloud.FGCFgwDirectoryUtil.GetFgwSpecialFolder((int)FgwCloud.FGCFgwDirectoryUtil.FgwDirectoryFolderTypeNo.E_FOLDER_ADDRESS, pdtContainer.PRODUCT_VERSION_FGW, true);
@@ -331,7 +331,7 @@ namespace FgcManagerX
 			finally
 			{
 				// 処理期間中ロックされている場合はファイルの排他処理をはずす
-				if(bForcibly)
+				if(bLocked)
 				{
 					FGCApiUnLockFile(ref infoDownLoadRecord, infoDownLoadRecord.strFileType);
 				}

@@ -118,10 +118,10 @@ namespace FgwCloud
             if (Directory.Exists(strStoreSystemDirectory) == false)
                 FGCDirectoryIOUtil.CreateDirectory(strStoreSystemDirectory);
 
-            Encoding sijsEnc = Encoding.GetEncoding("Unicode");
+            Encoding unicodeEnc = Encoding.GetEncoding("Unicode");
 
-            StreamWriter swCntUrlList = (new StreamWriter(strTargetFileName, false, sijsEnc));
-            StreamWriter swStdLInfo = (new StreamWriter(strStoreSystemDirectory + "\\FgwStdL.idx", false, sijsEnc));
+            StreamWriter swCntUrlList = (new StreamWriter(strTargetFileName, false, unicodeEnc));
+            StreamWriter swStdLInfo = (new StreamWriter(strStoreSystemDirectory + "\\FgwStdL.idx", false, unicodeEnc));
 
             swCntUrlList.WriteLine("[FgcContent" + fgStoreList.StoreListAttribute[0].storeId + "UrlList]");
             swCntUrlList.WriteLine("Count=" + fgStoreList.Store.Count.ToString());
@@ -197,9 +197,9 @@ namespace FgwCloud
                 FGCFileIOUtil.Delete(strTargetFileName);
             }
 
-            Encoding sijsEnc = Encoding.GetEncoding("Unicode");
+            Encoding unicodeEnc = Encoding.GetEncoding("Unicode");
 
-            StreamWriter sw = (new StreamWriter(strTargetFileName, false, sijsEnc));
+            StreamWriter sw = (new StreamWriter(strTargetFileName, false, unicodeEnc));
             sw.WriteLine("[" + strFormatName + "]");
             sw.WriteLine("Count=" + fgInstList.Installer.Count.ToString());
 
@@ -257,9 +257,9 @@ namespace FgwCloud
             if (File.Exists(strTargetFileName))
                 FGCFileIOUtil.Delete(strTargetFileName);
 
-            Encoding sijsEnc = Encoding.GetEncoding("Unicode");
+            Encoding unicodeEnc = Encoding.GetEncoding("Unicode");
 
-            StreamWriter sw = (new StreamWriter(strTargetFileName, false, sijsEnc));
+            StreamWriter sw = (new StreamWriter(strTargetFileName, false, unicodeEnc));
 
             int nBoard = 0;
 
@@ -617,9 +617,9 @@ namespace FgwCloud
                 FGCFileIOUtil.Delete(strTargetFileName);
             }
 
-            Encoding sijsEnc = Encoding.GetEncoding("Unicode");
+            Encoding unicodeEnc = Encoding.GetEncoding("Unicode");
 
-            StreamWriter sw = (new StreamWriter(strTargetFileName, false, sijsEnc));
+            StreamWriter sw = (new StreamWriter(strTargetFileName, false, unicodeEnc));
             for (int i = 0; i < list.SLayout.Count; i++)
             {
                 foreach(OutputFileCollect.Model.SLayout m in list.SLayout)
@@ -649,9 +649,9 @@ namespace FgwCloud
                 FGCFileIOUtil.Delete(strTargetFileName);
             }
 
-            Encoding sijsEnc = Encoding.GetEncoding("Unicode");
+            Encoding unicodeEnc = Encoding.GetEncoding("Unicode");
 
-            StreamWriter sw = (new StreamWriter(strTargetFileName, true, sijsEnc));
+            StreamWriter sw = (new StreamWriter(strTargetFileName, true, unicodeEnc));
             for (int i = 0; i < list.SImage.Count; i++)
             {
                 foreach (OutputFileCollect.Model.SImage m in list.SImage)
