@@ -86,11 +86,11 @@ namespace FgcManagerX
                     return (int)FGCProcessingReturnCode.eFGCRESERR_HTTP_ACTIVITY;
 
                 //メッセージボックスを表示させるため、ここで処理を切る
-                if (FGCHttpUtil.IsRequestOK((HttpStatusCode)nResStatus) == false)
+                if (FGCHttpUtil.IsRequestOK(nResStatus) == false)
                 {
                     //サーバー側の処理に失敗した場合はメッセージボックスを表示
-                    if (((HttpStatusCode)HttpStatusCode.BadRequest) == nResStatus
-                        || ((HttpStatusCode)HttpStatusCode.InternalServerError) == nResStatus)
+                    if (HttpStatusCode.BadRequest == nResStatus
+                        || HttpStatusCode.InternalServerError == nResStatus)
                     {
                         // GetHashCode on an HttpStatusCode gives its numeric value, so the dialog
                         // shows a number such as 400 or 500.
@@ -243,11 +243,11 @@ namespace FgcManagerX
                     return (int)FGCProcessingReturnCode.eFGCRESERR_HTTP_ACTIVITY;
 
                 //メッセージボックスを表示させるため、ここで処理を切る
-                if (FGCHttpUtil.IsRequestOK((HttpStatusCode)nResStatus) == false)
+                if (FGCHttpUtil.IsRequestOK(nResStatus) == false)
                 {
                     //サーバー側の処理に失敗した場合はメッセージボックスを表示
-                    if (((HttpStatusCode)HttpStatusCode.BadRequest) == nResStatus
-                        || ((HttpStatusCode)HttpStatusCode.InternalServerError) == nResStatus)
+                    if (HttpStatusCode.BadRequest == nResStatus
+                        || HttpStatusCode.InternalServerError == nResStatus)
                     {
                         MessageBox.Show("サーバーとの通信に失敗しました。(" + nResStatus.GetHashCode().ToString() + ")"
                            , "筆ぐるめクラウドツール",
@@ -414,7 +414,7 @@ namespace FgcManagerX
                 }
 
                 //メッセージボックスを表示させるため、ここで処理を切る
-                if (FGCHttpUtil.IsRequestOK((HttpStatusCode)nResStatus) == false)
+                if (FGCHttpUtil.IsRequestOK(nResStatus) == false)
                 {
                     // Here strResult holds whatever httpRequest set, and the same text is also
                     // queued in lstResMessages.
@@ -786,11 +786,11 @@ namespace FgcManagerX
             // returned as is.
             int nRetVal = FGCApiCheckavAilable(ref fgcInfo);
             if (nRetVal != (int)FGCProcessingReturnCode.eFGCRESERR_NONE)
-                return (int)nRetVal;
+                return nRetVal;
 
             nRetVal = FGCApiCheckVersion(ref fgcInfo);
             if (nRetVal != (int)FGCProcessingReturnCode.eFGCRESERR_NONE)
-                return (int)nRetVal;
+                return nRetVal;
 
             return (int)FGCProcessingReturnCode.eFGCRESERR_NONE;
         }

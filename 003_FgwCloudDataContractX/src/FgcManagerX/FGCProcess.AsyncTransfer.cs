@@ -147,7 +147,7 @@ namespace FgcManagerX
             {
                 case 2:
                 case 3:
-                    string upPathx = fgcInfo.Length > 0 ? GetPInfo3("userfile", fgcInfo[0].strToken) : "";
+                    if (fgcInfo.Length > 0) GetPInfo3("userfile", fgcInfo[0].strToken);
 
                     break;
             }

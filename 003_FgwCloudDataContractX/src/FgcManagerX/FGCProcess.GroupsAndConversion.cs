@@ -880,7 +880,7 @@ namespace FgcManagerX
         CmdExportData.ExportAddressInfo = "true";
 
         sw = new StreamWriter(strCmdFile, false, enc);
-        ser.WriteObject(sw.BaseStream, (object)CmdExportData);
+        ser.WriteObject(sw.BaseStream, CmdExportData);
         sw.Close();
 
 

@@ -839,13 +839,10 @@ namespace FgcManagerX
                 msRequest.Position = 0;
                 StreamReader strmReader = new StreamReader(msRequest);
 
-                var pAccessInfo = fgcInfo;
-                var pContainer = pdtContainer;
-                
                 // This call goes to the network print server, not the cloud API base address, and
                 // passes fgcInfo so httpRequest can use its fields.
-                MemoryStream ms = FGCHttpUtil.httpRequest(pContainer.SERVERADDRESS_NETPRINT, "FileRegistrationApi",
-                    "", 1, 3, ref nHttpStatu, ref strMessage, strmReader, pAccessInfo.strFilePath, pAccessInfo);
+                MemoryStream ms = FGCHttpUtil.httpRequest(pdtContainer.SERVERADDRESS_NETPRINT, "FileRegistrationApi",
+                    "", 1, 3, ref nHttpStatu, ref strMessage, strmReader, fgcInfo.strFilePath, fgcInfo);
 
                 strmReader.Close();
                 msRequest.Dispose();

@@ -592,13 +592,10 @@ namespace FgcManagerX
 				string strMessage = "";
 				UTF8Encoding utf8 = new UTF8Encoding();
 				string strRequestBody = "";
-				//同期時刻取得
-				DateTime dtWork = fgcInfo.dtSyncTime;
-
 				// A default dtSyncTime means that no sync time was given, so only the named file
 				// is requested. Otherwise the day and time go as separate fields. For example,
 				// 14:05:09.123 is sent as synctime=140509123.
-				if (dtWork == new DateTime())
+				if (fgcInfo.dtSyncTime == new DateTime())
 				{
 					//指定ファイルだけを対象とする
 					strRequestBody =

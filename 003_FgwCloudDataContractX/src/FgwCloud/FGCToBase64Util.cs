@@ -17,7 +17,7 @@ namespace FgwCloud
             FileStream fs = new FileStream(strFilePath, FileMode.OpenOrCreate, FileAccess.Read);
             // バイト配列に読み込む
             byte[] bs = new byte[fs.Length];
-            fs.Read(bs, 0, (int)bs.Length);
+            fs.Read(bs, 0, bs.Length);
 
             fs.Close();
             return bs;
@@ -31,7 +31,7 @@ namespace FgwCloud
         {
             // ファイル書き込み　削除して書き直す
             FileStream fs = new FileStream(strFilePath, FileMode.Create, FileAccess.Write);
-            fs.Write(bs, 0, (int)bs.Length);
+            fs.Write(bs, 0, bs.Length);
             fs.Close();
         }
         /// <summary>
