@@ -453,7 +453,7 @@ namespace FgcManagerX
                     // after the loop. A failed batch ends the download.
                     if (listParamForDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
                         if (iRet != 0)
                         {
                             return iRet;
@@ -463,7 +463,7 @@ namespace FgcManagerX
                 }
                 if (listParamForDL.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
                     if (iRet != 0)
                     {
                         return iRet;
@@ -487,7 +487,7 @@ namespace FgcManagerX
 
                     if (listParamForDL.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
+                        iRet = AsyncDownloadFile(listParamForDL.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
                         if (iRet != 0)
                         {
                             return iRet;
@@ -497,7 +497,7 @@ namespace FgcManagerX
                 }
                 if (listParamForDL.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), 4);
+                    iRet = AsyncDownloadFile(listParamForDL.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
                     if (iRet != 0)
                     {
                         return iRet;
@@ -652,7 +652,7 @@ namespace FgcManagerX
 
                         if (lstParameters.Count == pdtContainer.ASYNC_LIMIT)
                         {
-                            iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                            iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                             lstParameters.Clear();
                             if (iRet != 0)
                             {
@@ -663,7 +663,7 @@ namespace FgcManagerX
 
                     if (lstParameters.Count > 0)
                     {
-                        iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                        iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                         lstParameters.Clear();
                         if (iRet != 0)
                         {
@@ -867,7 +867,7 @@ namespace FgcManagerX
 
                     if (lstParameters.Count == pdtContainer.ASYNC_LIMIT)
                     {
-                        iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                        iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                         lstParameters.RemoveRange(0, lstParameters.Count);
                         if (iRet != 0)
                         {
@@ -878,7 +878,7 @@ namespace FgcManagerX
 
                 if (lstParameters.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                    iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                     lstParameters.RemoveRange(0, lstParameters.Count);
                     if (iRet != 0)
                     {
@@ -901,7 +901,7 @@ namespace FgcManagerX
 
                         if (lstParameters.Count == pdtContainer.ASYNC_LIMIT)
                         {
-                            iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                            iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                             lstParameters.RemoveRange(0, lstParameters.Count);
                             if (iRet != 0)
                             {
@@ -913,7 +913,7 @@ namespace FgcManagerX
 
                 if (lstParameters.Count > 0)
                 {
-                    iRet = AsyncDownloadFile(lstParameters.ToArray(), 3);
+                    iRet = AsyncDownloadFile(lstParameters.ToArray(), DOWNLOADMODE_BINARYFILE);
                     lstParameters.RemoveRange(0, lstParameters.Count);
                     if (iRet != 0)
                     {

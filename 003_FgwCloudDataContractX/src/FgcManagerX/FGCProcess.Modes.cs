@@ -94,7 +94,7 @@ namespace FgcManagerX
             // The three group lists are downloaded into TEMPDIR, and the result is ignored. On
             // failure, the copies below simply find no file, but the readFile calls at 128 still
             // read the TEMPDIR paths.
-            AsyncDownloadFile(lstParamInfo.ToArray(), 2);
+            AsyncDownloadFile(lstParamInfo.ToArray(), DOWNLOADMODE_GROUPLIST);
             lstParamInfo.Clear();
 
             //ユーザーフォルダにジャンルリストをコピー
@@ -245,7 +245,7 @@ namespace FgcManagerX
                 // error code.
                 if (lstParamInfo.Count == this.pdtContainer.ASYNC_LIMIT)
                 {
-                    result = AsyncDownloadFile(lstParamInfo.ToArray(), 3);
+                    result = AsyncDownloadFile(lstParamInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
                     lstParamInfo.RemoveRange(0, lstParamInfo.Count);
                     if (result != (int)FGCRESULT.RES_OK)
                     {
@@ -255,7 +255,7 @@ namespace FgcManagerX
             }
             if (lstParamInfo.Count > 0)
             {
-                result = AsyncDownloadFile(lstParamInfo.ToArray(), 3);
+                result = AsyncDownloadFile(lstParamInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
                 lstParamInfo.RemoveRange(0, lstParamInfo.Count);
                 if (result != (int)FGCRESULT.RES_OK)
                 {
@@ -860,15 +860,15 @@ namespace FgcManagerX
             int result = (int)FGCRESULT.RES_OK;
             FileInfo fileInfo;
 
-            // Only API 50 is handled. Any other value returns RES_OK without doing anything.
-            if (fgcInfo.nApi == 50)
+            // Only the net-print API is handled. Any other value returns RES_OK without doing anything.
+            if (fgcInfo.nApi == FGCManagerApi.FGCMAPI_NETPRINT)
             {
                 //ファイルサイズチェック（2MB以内）
                 fileInfo = new System.IO.FileInfo(fgcInfo.strFilePath);
 
                 // The upload limit is 2 MB, which is 2,097,152 bytes. A larger file shows a
                 // warning and returns 101, the same code used when the dialog is cancelled.
-                if (fileInfo.Length > 2 * 1024 * 1024)
+                if (fileInfo.Length > FGCCommonProductInfo.FGC_NETPRINT_FILESIZE_LIMIT)
                 {
                     MessageBox.Show("プリント予約ができるファイルサイズの上限を超えています。" + "\r\n" +
                         "以下のいずれかを行ってから再度プリント予約を行ってください。" + "\r\n" +
@@ -1006,7 +1006,7 @@ namespace FgcManagerX
 
                     System.Windows.Forms.MessageBox.Show("シリアルの確認結果を受け渡す準備ができていません。", "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                    return 103;
+                    return (int)FGCProcessingReturnCode.eFGCRESERR_ALREADY_RUN;
                 }
                 else
                 {

@@ -65,7 +65,7 @@ namespace FgcManagerX
                 mutex.ReleaseMutex();
                 MessageBox.Show("シリアルの確認結果を受け渡す準備ができていません。",
                     "筆ぐるめクラウドツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return 103;
+                return (int)FGCProcessingReturnCode.eFGCRESERR_ALREADY_RUN;
             }
 
             // OpenExisting throws if the main program has not created the mapping. The record is
@@ -86,7 +86,7 @@ namespace FgcManagerX
         {
             if (false == IsOnLine(true, ""))
             {
-                return 106;
+                return (int)FGCProcessingReturnCode.eFGCRESERR_HTTP_REQUEST;
             }
 
             return FGCApiCheckRegistStatus(ref fgcInfo);

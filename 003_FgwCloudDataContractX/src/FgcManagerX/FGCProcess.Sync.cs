@@ -178,7 +178,7 @@ namespace FgcManagerX
 
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+						ret = AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
 						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 						{
 							return ret;
@@ -189,7 +189,7 @@ namespace FgcManagerX
 
 				if(listInfo.Count > 0)
 				{
-					ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+					ret = AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
 					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 					{
 						return ret;
@@ -212,7 +212,7 @@ namespace FgcManagerX
 
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+						ret = AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
 						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 						{
 							return ret;
@@ -222,7 +222,7 @@ namespace FgcManagerX
 				}
 				if(listInfo.Count > 0)
 				{
-					ret = AsyncDownloadFile(listInfo.ToArray(), 4);
+					ret = AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_ADDRESSRECORD);
 					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 					{
 						return ret;
@@ -267,7 +267,7 @@ namespace FgcManagerX
 					listInfo.Add(paramInfoUpload);
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						ret = AsyncUploadFile(listInfo.ToArray(), 2);
+						ret = AsyncUploadFile(listInfo.ToArray(), UPOLOADDMODE_BINARYFILE_ADDRESSRECORD);
 						if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 						{
 							return ret;
@@ -277,7 +277,7 @@ namespace FgcManagerX
 				}
 				if(listInfo.Count > 0)
 				{
-					ret = AsyncUploadFile(listInfo.ToArray(), 2);
+					ret = AsyncUploadFile(listInfo.ToArray(), UPOLOADDMODE_BINARYFILE_ADDRESSRECORD);
 					if(ret != FgwCloud.FgwCloudControlCode.FGCFGW_STATUS_SUCCESS)
 					{
 						return ret;
@@ -540,14 +540,14 @@ namespace FgcManagerX
 
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncUploadFile(listInfo.ToArray(), 3);
+						AsyncUploadFile(listInfo.ToArray(), UPOLOADDMODE_BINARYFILE_LAYOUT);
 						listInfo.Clear();
 					}
 				}
 
 				if(listInfo.Count > 0)
 				{
-					AsyncUploadFile(listInfo.ToArray(), 3);
+					AsyncUploadFile(listInfo.ToArray(), UPOLOADDMODE_BINARYFILE_LAYOUT);
 					listInfo.Clear();
 				}
 
@@ -591,14 +591,14 @@ namespace FgcManagerX
 						listInfo.Add(infoDownload);
 						if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 						{
-							AsyncDownloadFile(listInfo.ToArray(), 5);
+							AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_LAYOUT);
 							listInfo.Clear();
 						}
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 5);
+					AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_LAYOUT);
 					listInfo.Clear();
 				}
 
@@ -625,7 +625,7 @@ namespace FgcManagerX
 							listInfo.Add(infoDownload);
 							if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 							{
-								AsyncDownloadFile(listInfo.ToArray(), 5);
+								AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_LAYOUT);
 								listInfo.Clear();
 							}
 						}
@@ -633,7 +633,7 @@ namespace FgcManagerX
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 5);
+					AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE_LAYOUT);
 					listInfo.Clear();
 				}
 
@@ -715,13 +715,13 @@ namespace FgcManagerX
 					listInfo.Add(infoDownload);
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncDownloadFile(listInfo.ToArray(), 6);
+						AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_STOREFILE);
 						listInfo.RemoveRange(0, listInfo.Count);
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 6);
+					AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_STOREFILE);
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
 
@@ -738,7 +738,7 @@ namespace FgcManagerX
 
 				//更新
 				//StoreファイルのVersion更新処理
-				FgwCloud.FgcXmlAnalyzer.ConvertOldVersionStoreList(listServer.ofcmStoreList, FgwCloud.FGCFgwDirectoryUtil.GetFgwSpecialFolder((int)FgwCloud.FGCFgwDirectoryUtil.FgwDirectoryFolderTypeNo.E_FOLDER_THUMBNAIL_STORE, pdtContainer.PRODUCT_VERSION_FGW, true) + "\\" + fgcInfo.strFileName, FgwCloud.FGCFgwDirectoryUtil.GetFgwSpecialFolder(RUNMODE_LAYOUT_UPDATE, pdtContainer.PRODUCT_VERSION_FGW, true));
+				FgwCloud.FgcXmlAnalyzer.ConvertOldVersionStoreList(listServer.ofcmStoreList, FgwCloud.FGCFgwDirectoryUtil.GetFgwSpecialFolder((int)FgwCloud.FGCFgwDirectoryUtil.FgwDirectoryFolderTypeNo.E_FOLDER_THUMBNAIL_STORE, pdtContainer.PRODUCT_VERSION_FGW, true) + "\\" + fgcInfo.strFileName, FgwCloud.FGCFgwDirectoryUtil.GetFgwSpecialFolder(FgwCloud.FGCCommonProductInfo.FGWCOMMON_SYSTEM_LAYOUTS, pdtContainer.PRODUCT_VERSION_FGW, true));
 			}
 			catch(Exception e)
 			{
@@ -848,13 +848,13 @@ namespace FgcManagerX
 					listInfo.Add(infoDownload);
 					if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 					{
-						AsyncDownloadFile(listInfo.ToArray(), 3);
+						AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
 						listInfo.RemoveRange(0, listInfo.Count);
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 3);
+					AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
 
@@ -872,14 +872,14 @@ namespace FgcManagerX
 						listInfo.Add(infoDownload);
 						if(listInfo.Count == pdtContainer.ASYNC_LIMIT)
 						{
-							AsyncDownloadFile(listInfo.ToArray(), 3);
+							AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
 							listInfo.RemoveRange(0, listInfo.Count);
 						}
 					}
 				}
 				if(listInfo.Count > 0)
 				{
-					AsyncDownloadFile(listInfo.ToArray(), 3);
+					AsyncDownloadFile(listInfo.ToArray(), DOWNLOADMODE_BINARYFILE);
 					listInfo.RemoveRange(0, listInfo.Count);
 				}
 
