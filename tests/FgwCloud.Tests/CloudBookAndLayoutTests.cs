@@ -197,6 +197,29 @@ namespace FgwCloud.Tests
             Assert.Null(Fgw.Server.GetUserFile(mail, "layout", "card.zip"));
             Assert.DoesNotContain("card.zip", Cloud.Text(Fgw.Server.GetUserList(mail, "layoutlist", Cloud.LayoutList)));
         }
+
+        [Fact]
+        public void OldLayoutKeptUnderANumberSkipsANumberedFileOnDisk()
+        {
+            const string mail = "lyt-old@example.jp";
+            string token = Cloud.Fresh(mail);
+            Cloud.Layout("card.fgl");
+            Cloud.Ok("/UP", "/LYT", "/FNAME:card.fgl", "/TOKEN:" + token);
+            byte[] numbered = Cloud.Layout("card_0000.fgl");
+            FGCRegistryUtil.SetRegValueInt("Environment", "OldversionCloudLayoutConvert", 30, 0);
+            string memory;
+            // migrate: Yes; overwrite card.fgl: No, keep it under a number
+            Fgw.Run(out memory, f =>
+            {
+                CheckedListBox list = f.Controls.OfType<CheckedListBox>().FirstOrDefault();
+                if (!(f is RestoreDlg) || list.Items.Count == 0) return;
+                for (int i = 0; i < list.Items.Count; i++) list.SetItemChecked(i, true);
+                f.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            }, text => text.StartsWith("同名のファイル") ? DialogResult.No : DialogResult.Yes,
+                "/OPEN", "/GROUP:%USER_CLOUDLAYOUTS%\\FgcGroup006", "/TOKEN:" + token);
+            Assert.Equal(numbered, File.ReadAllBytes(Cloud.Layouts + "\\card_0000.fgl"));
+            Assert.True(File.Exists(Cloud.Layouts + "\\card_0001.fgl"), string.Join(" | ", Fgw.Boxes));
+        }
     }
 
     /// <summary>Where the cloud jobs refuse: a list locked by another client, the upload limits, a wrong book password.</summary>
@@ -266,6 +289,28 @@ namespace FgwCloud.Tests
             Assert.Equal(2, asked.Count);
             Assert.Contains("パスワードが間違っています。", Fgw.Boxes);
             Assert.NotNull(Fgw.Server.GetUserFile(mail, "record", "secret_00001.zip"));
+        }
+
+        [Fact]
+        public void RecordExportAsksAgainAfterAWrongBookPasswordAndThenWritesTheRecord()
+        {
+            Cloud.Fresh("addr-export@example.jp");
+            string book = Cloud.Book("export", "open sesame", 1, "Kato", "20240101090000");
+            string dir = Directory.CreateDirectory(Path.Combine(Fgw.Root, "export")).FullName;
+            var process = new FGCProcess(false, 30);
+            process.SetClearTempDirectory(false);
+            var asked = new List<Form>();
+            List<string> files = Fgw.OnUi(() => process.F2JExportFile(new List<string> { "1" }, dir, book), f =>
+            {
+                if (!(f is PasswordEditDlg) || asked.Contains(f)) return;
+                asked.Add(f);
+                // a third prompt means the right password did not help: stop there
+                if (asked.Count > 2) { f.Controls.OfType<Button>().Single(b => b.Text != "OK").PerformClick(); return; }
+                f.Controls.OfType<TextBox>().Single().Text = asked.Count == 1 ? "wrong" : "open sesame";
+                f.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            }, DialogResult.OK);
+            Assert.Equal(2, asked.Count);
+            Assert.Contains(files, f => Path.GetFileName(f) == "export_00001.json");
         }
     }
 }

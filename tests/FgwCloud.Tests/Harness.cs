@@ -50,9 +50,15 @@ namespace FgwCloud.Tests
         /// <summary>
         /// Runs FgwCloud with args (memory and mutex made and held for /MEM: and /MUTEX:) on the
         /// shared UI thread. Message boxes are recorded in Boxes and answered with answer (Yes by
-        /// default); each other open form goes to act. Fails after 60 s, closing what is open.
+        /// default), or with what answer gives for their text; each other open form goes to act.
+        /// Fails after 60 s, closing what is open.
         /// </summary>
         public static int Run(out string memory, Action<Form> act, DialogResult answer, params string[] args)
+        {
+            return Run(out memory, act, text => answer, args);
+        }
+
+        public static int Run(out string memory, Action<Form> act, Func<string, DialogResult> answer, params string[] args)
         {
             Collect();
             Boxes.Clear();
@@ -85,7 +91,12 @@ namespace FgwCloud.Tests
             return thread;
         }
 
-        private static T OnUi<T>(Func<T> body, Action<Form> act, DialogResult answer)
+        internal static T OnUi<T>(Func<T> body, Action<Form> act, DialogResult answer)
+        {
+            return OnUi(body, act, text => answer);
+        }
+
+        private static T OnUi<T>(Func<T> body, Action<Form> act, Func<string, DialogResult> answer)
         {
             T result = default(T);
             Exception error = null;
@@ -113,8 +124,9 @@ namespace FgwCloud.Tests
                             if (f.GetType().Name == "MessageBoxForm")
                             {
                                 FieldInfo field = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                                lock (Boxes) Boxes.Add(field == null ? f.Text : (string)field.GetValue(f));
-                                f.DialogResult = answer;
+                                string text = field == null ? f.Text : (string)field.GetValue(f);
+                                lock (Boxes) Boxes.Add(text);
+                                f.DialogResult = answer(text);
                             }
                             else if (act != null) act(f);
                         }));

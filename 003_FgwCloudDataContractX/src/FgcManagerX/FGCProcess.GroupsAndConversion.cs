@@ -191,9 +191,8 @@ namespace FgcManagerX
                 for (int n = 0; n < 10000; n++)
                 {
                   string strNewNameTemp = strNewLayoutDir + "\\" + Path.GetFileNameWithoutExtension(f) + "_" + string.Format("{0:D4}", n) + Path.GetExtension(f);
-                  // A suffixed name is checked only against the cloud layout list, not against
-                  // files on disk; the delete below overwrites any local file with that name.
-                  if (!FgcXmlAnalyzer.LayoutExists(XmlFileList.ofcmLayoutList, strNewNameTemp))
+                  // A suffixed name must be free both in the cloud layout list and on disk.
+                  if (!FgcXmlAnalyzer.LayoutExists(XmlFileList.ofcmLayoutList, strNewNameTemp) && !File.Exists(strNewNameTemp))
                   {
                     strNewName = strNewNameTemp;
                     break;
@@ -879,10 +878,6 @@ namespace FgcManagerX
 
         CmdExportData.ExportAddressInfo = "true";
 
-        sw = new StreamWriter(strCmdFile, false, enc);
-        ser.WriteObject(sw.BaseStream, CmdExportData);
-        sw.Close();
-
 
         //Password判定
         string strpassst = "/PASSCHK \"" + strTargetFGAFile + "\" " + pdtContainer.PRODUCT_VERSION_FGW.ToString();
@@ -898,6 +893,11 @@ namespace FgcManagerX
         // password.
         while( true )
         {
+          // cmd.json is written on every pass, since each converter run below deletes it.
+          sw = new StreamWriter(strCmdFile, false, enc);
+          ser.WriteObject(sw.BaseStream, CmdExportData);
+          sw.Close();
+
           strArg = pdtContainer.FGWCLOUDCONVERTER_COMMAND_CMDEXPT + " \"" + strTargetFGAFile + "\" \"" + strCmdFile + "\" \"" + strTargetDirectory + "\"";
 
           // A positive exit code from the checker is taken to mean the address-book file has a

@@ -254,7 +254,7 @@ namespace FgcManagerX
                             for (int i = 0; i < 10000; i++)
                             {
                                 string tryPath = groupDir + "\\" + Path.GetFileNameWithoutExtension(moveInfo.strFileName) + "_" + String.Format("{0:D4}", i) + Path.GetExtension(moveInfo.strFileName);
-                                if (false == FgcXmlAnalyzer.AddressExists(address.ofcmAddressList, tryPath))
+                                if (false == FgcXmlAnalyzer.AddressExists(address.ofcmAddressList, tryPath) && false == File.Exists(tryPath))
                                 {
                                     targetPath = tryPath;
                                     break;

@@ -255,7 +255,7 @@ namespace FgwCloud
                             for (int i = 0; i < 10000; i++)
                             {
                                 string tryPath = groupDir + "\\" + Path.GetFileNameWithoutExtension(moveInfo.strFileName) + "_" + String.Format("{0:D4}", i) + Path.GetExtension(moveInfo.strFileName);
-                                if (false == FgcXmlAnalyzer.AddressExists(address.ofcmAddressList, tryPath))
+                                if (false == FgcXmlAnalyzer.AddressExists(address.ofcmAddressList, tryPath) && false == File.Exists(tryPath))
                                 {
                                     targetPath = tryPath;
                                     break;
@@ -856,10 +856,6 @@ namespace FgwCloud
                 exportData.ExportRecord = listRecord.ToArray();
                 exportData.ExportAddressInfo = "true";
 
-                StreamWriter jsonSw = new StreamWriter(jsonpath, false, enc);
-                jsonSerializer.WriteObject(jsonSw.BaseStream, exportData);
-                jsonSw.Close();
-
                 // The checker's exit code is read as "password required" whenever it is positive.
                 string command = "/PASSCHK \"" + strTargetFGAFile + "\"";
                 Process process = Process.Start(comPath + "\\FgwAddrSysInfoChecker.exe", command);
@@ -868,6 +864,11 @@ namespace FgwCloud
                 // wrong password clears strAddrP, so the next pass prompts again.
                 do
                 {
+                    // cmd.json is written on every pass, since each converter run deletes it.
+                    StreamWriter jsonSw = new StreamWriter(jsonpath, false, enc);
+                    jsonSerializer.WriteObject(jsonSw.BaseStream, exportData);
+                    jsonSw.Close();
+
                     string command2 = "/CMDEXPT \"" + strTargetFGAFile + "\" \"" + jsonpath + "\" \"" + strTargetDirectory + "\"";
                     if (process.ExitCode > 0)
                     {
