@@ -78,13 +78,15 @@ namespace FgwCloud
 				}
 				finally
 				{
+					// Only the instance that runs the loop holds commandMutex; one that returned
+					// early does not own it, and releasing it would throw.
 					if (bMutex)
 					{
 						appMutex.ReleaseMutex();
+						commandMutex.ReleaseMutex();
 					}
 
 					appMutex.Close();
-					commandMutex.ReleaseMutex();
 				}
 			}
 			else
