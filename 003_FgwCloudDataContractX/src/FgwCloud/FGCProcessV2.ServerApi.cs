@@ -603,7 +603,6 @@ namespace FgwCloud
                 // fgcInfo carries the version into httpRequest below, which receives fgcInfo as
                 // its last argument.
                 fgcInfo.strRequestVersion = requestapiversion; // 送信先の取得に使用
-                data.userIdentifer = requestapiversion;
 
                 // リクエストデータ（JSON形式データ）取得
                 MemoryStream requestStrem = new MemoryStream();
