@@ -235,7 +235,7 @@ namespace PelviTo
                 int max = id.Length;
                 string fixed_id = (id[max - 1] == '/') ? id.Substring(0, max - 1) : id;
                 string fgw_access_path =
-                         "me/drive/items/" + id + "/children";
+                         "me/drive/items/" + fixed_id + "/children";
                 string fgw_access_uri = requestUrl + fgw_access_path;
                 // Kind 1 decodes the folder listing as SDFiles.
                 JsonResult jr2 = new JsonResult(1, null);

@@ -414,7 +414,7 @@ namespace PelviTo {
             //IDの末尾に"/"が付いてしまうことがあるので取る。
             string _folderId = (folderId[iLen-1] == '/') ? folderId.Substring(0,iLen-1) : folderId;
 
-            string postPath = "me/drive/items/" + folderId + "/children";
+            string postPath = "me/drive/items/" + _folderId + "/children";
             string postUrl = requestUrl + postPath;
 
             JsonResult jsonResult = new JsonResult( 1, null );
@@ -457,9 +457,9 @@ namespace PelviTo {
         private SDResponseURL ResponseUploadUrl( object sender, string uploadLocation, string uploadFile, string filename ) {
             BackgroundWorker bgWorker = (BackgroundWorker)sender;
             string logName = Path.GetFileName( uploadFile );
-            // The session is addressed relative to the backup folder, as parent id followed by
-            // ":/name:".
-            string postUrl = requestUrl + "me/drive/items/" + uploadLocation + ":/" + logName + ":/createUploadSession";
+            // The session is addressed relative to the backup folder, as parent id (without the
+            // trailing "/" it may come with) followed by ":/name:".
+            string postUrl = requestUrl + "me/drive/items/" + uploadLocation.TrimEnd( '/' ) + ":/" + logName + ":/createUploadSession";
             string msg = String.Format( "{0}をアップロードしています...", Path.GetFileName( uploadFile ) );
             JsonResult jsonResult = new JsonResult( 5, null );
             // "replace" lets the server overwrite a file of the same name, which is why the worker
@@ -740,9 +740,14 @@ namespace PelviTo {
         }
 
         /// <summary>
-        /// Closes on every outcome; the caller reads Result afterwards.
+        /// Closes on every outcome; the caller reads Result afterwards. An exception from the
+        /// worker is shown and ends as an upload failure.
         /// </summary>
         private void UploadWorker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e ) {
+            if( e.Error != null ) {
+                SDLib.ErrorMessage( e.Error.Message );
+                _result = SDLib.ERROR_UPLOADFGWFILE;
+            }
             Close();
         }
     }

@@ -27,6 +27,16 @@ namespace PelviTo.Tests
         }
 
         [Fact]
+        public void Upload_MissingFile_GivesMinus5()
+        {
+            using (CloudDrive drive = new CloudDrive().Use())
+            {
+                Assert.Equal(-5, Screen.Main(null, "/U", Path.Combine(drive.Dir("in"), "missing.zip"), "/Z"));
+                Assert.Null(drive.Folder);
+            }
+        }
+
+        [Fact]
         public void Upload_DriveRefusesToken_GivesMinus2()
         {
             using (CloudDrive signIn = new CloudDrive().Use())
